@@ -1,0 +1,9 @@
+namespace Assets.Scripts.PS5
+{
+    /// <summary>
+    /// A singleton that holds no members of its own.
+    /// </summary>
+    public class PS5Manager:Singleton<PS5Manager>
+    {
+    }
+}

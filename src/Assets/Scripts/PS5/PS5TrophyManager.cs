@@ -1,0 +1,11 @@
+using Utilities;
+
+namespace Assets.Scripts.PS5
+{
+    /// <summary>
+    /// A singleton that holds no members of its own.
+    /// </summary>
+    public class PS5TrophyManager:Singleton<PS5TrophyManager>
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+
+namespace EnemiesSystem.Boss.Puppeteer
+{
+    [Serializable]
+    public struct PuppeteerArenaGroupStruct
+    {
+        public GameObject groupParentGameObject;
+        /// <summary>
+        /// Each group holds one parent object and any number of patterns.
+        /// </summary>
+        public PuppeteerArenaGroupPatternStruct[] patternStructList;
+    }
+}

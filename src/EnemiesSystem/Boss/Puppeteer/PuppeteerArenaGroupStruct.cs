@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+namespace EnemiesSystem.Boss.Puppeteer
+{
+    /// <summary>
+    /// Each group's child transforms serve as the arena's candidate positions.
+    /// </summary>
+    [Serializable]
+    public struct PuppeteerArenaGroupStruct
+    {
+        public GameObject groupParentGameObject;
+    }
+}

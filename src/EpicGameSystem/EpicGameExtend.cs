@@ -1,0 +1,9 @@
+namespace EpicGameSystem
+{
+    /// <summary>
+    /// Empty singleton holder for Epic integration.
+    /// </summary>
+    public class EpicGameExtend : SingletonMonoBehaviour<EpicGameExtend>
+    {
+    }
+}

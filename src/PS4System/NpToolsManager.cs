@@ -1,0 +1,19 @@
+using AchievementsDisplaySystem.Scripts;
+using FinalMenuProcessSystem.Scripts;
+using ItemSystem;
+using MenuSystem;
+using SaveSystem;
+using ScriptableSystem;
+using UnityEngine;
+using Utilities;
+
+namespace PS4System
+{
+    /// <summary>
+    /// Has no members here; it only provides a component type.
+    /// </summary>
+    public class NpToolsManager : MonoBehaviour
+    {
+
+    }
+}

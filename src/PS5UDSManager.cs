@@ -1,0 +1,8 @@
+using UnityEngine;
+#if PLATFORM_PS5
+using UnityEngine.PS5.Savedata;
+#endif
+
+public class PS5UDSManager: Singleton<PS5UDSManager>
+{
+}

@@ -1,0 +1,13 @@
+using CombatSystem;
+using UnityEngine;
+
+namespace SkillSystem
+{
+    public class PlayerDamageOverTimeController
+    {
+        public PlayerDamageOverTimeController()
+        {
+            
+        }
+    }
+}

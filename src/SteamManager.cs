@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class SteamManager: MonoBehaviour
+{
+	/// <summary>
+	/// Always reports false, so every caller sees Steam as not initialized.
+	/// </summary>
+	public static bool Initialized { get { return false; } }
+}

@@ -1,0 +1,26 @@
+using SkillSystem;
+using UnityEngine;
+
+namespace Utilities
+{
+    public static class LeanTweenHelper
+    {
+        /// <summary>
+        /// LeanTween.descr returns null once a tween is finished or cancelled, so stale ids are
+        /// skipped.
+        /// </summary>
+        public static void CheckAndCancelLeanTween(int leanTweenId) {
+            if (LeanTween.descr(leanTweenId) != null) {
+                LeanTween.cancel(leanTweenId);
+            }
+        }
+        
+        /// <summary>
+        /// Example: 30 frames at 60 fps gives 0.5 s.
+        /// </summary>
+        public static float ConvertFrameToSeconds(float targetFrame, float framePerSec)
+        {
+            return targetFrame / framePerSec;
+        }
+    }
+}
