@@ -3,6 +3,6 @@ using UnityEngine;
 using UnityEngine.PS5.Savedata;
 #endif
 
-public class PS5UDSManager: Singleton<PS5UDSManager>
+public class PS5UDSManager: SingletonMonoBehaviour<PS5UDSManager>
 {
 }

@@ -19,7 +19,7 @@ namespace AudioSystem
 
         #region BGMController Methods
 
-        public void NewBeatEvent(UnityAction newEvent, int[] interval)
+        public void NewBeatEvent(UnityAction newEvent, params int[] interval)
         {
             bgmController.NewBeatEvent(newEvent, interval);
         }

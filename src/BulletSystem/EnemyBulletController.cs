@@ -124,7 +124,7 @@ namespace BulletSystem
             if (hasIActor == null) return;
             if (!hasIActor.CanTakeDamage()) return;
             
-            if(particleType != ParticleEnum.None) MaterialManager.Instance.SpawnParticleEffect(particleType, otherGameObject.transform.position);
+            if(particleType != ParticleEnum.Non) MaterialManager.Instance.SpawnParticleEffect(particleType, otherGameObject.transform.position);
             hasIActor.ReceiveDamage(_currentDamage);
             
             // Removal from the factory list comes before Release, so the factory no longer holds

@@ -6,7 +6,7 @@ namespace CollectSystem
   [Serializable]
   public struct ResourceDropAttribute
   {
-    public BuildingHub.ResourceTypeEnum ResourceType;
+    public MenuSystem.BuildingHub.ResourceTypeEnum ResourceType;
 
     /// <summary>
     /// DropChance and Amount are whole numbers; both stay zero when left unset.

@@ -1,6 +1,5 @@
 using System;
-using MenuSystem.Status;
-using TemporaryBonusType = MenuSystem.Status.TemporaryBonusType;
+using TemporaryBonusType = ItemSystem.TemporaryBonusType;
 using UnityEngine;
 
 namespace ItemSystem

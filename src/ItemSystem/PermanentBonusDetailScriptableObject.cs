@@ -1,4 +1,3 @@
-using MenuSystem.Status;
 using UnityEngine;
 
 namespace ItemSystem

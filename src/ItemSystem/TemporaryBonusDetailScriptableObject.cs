@@ -1,6 +1,5 @@
 using System;
-using MenuSystem.Status;
-using TemporaryBonusType = MenuSystem.Status.TemporaryBonusType;
+using TemporaryBonusType = ItemSystem.TemporaryBonusType;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using Range = UnityEngine.SocialPlatforms.Range;

@@ -91,7 +91,7 @@ namespace MagicSystem
             if (ConstantData.currentGameState != GameState.GameplayState) return;
             // Both the game state and the owned level are checked before the rotation is updated,
             // since the skill can sit on the player at level 0.
-            if ((int)ConstantData.OwnSkillLevels[(int)SkillId.FlameThrower] == 0) return;
+            if ((int)ConstantData.OwnSkillLevels[(int)SkillTypeEnum.Flamethrower] == 0) return;
             _rotateRef.transform.rotation = CombatHelper.GetPlayerRotation();
             // Slerp is scaled by deltaTime, so lerpValue sets the turn rate rather than a fixed
             // fraction per frame.

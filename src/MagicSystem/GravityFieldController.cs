@@ -74,7 +74,7 @@ namespace MagicSystem
             AudioController.Instance.PlayOneShotSfx(Globals.SfxPlayerGravityField, ConstantData.player.transform);
             // The prefab is chosen by the current skill level, so skillPrefab needs one entry for
             // every level up to the highest one.
-            _currentArea = MasterObjectPoolerHelper.GetNewObject(skillPrefab[(int)ConstantData.OwnSkillLevels[(int)SkillId.GravityField]].name, earthPosition[0]);
+            _currentArea = MasterObjectPoolerHelper.GetNewObject(skillPrefab[(int)ConstantData.OwnSkillLevels[(int)SkillTypeEnum.GravityField]].name, earthPosition[0]);
             _currentArea.transform.SetParent(transform);
             // Size is treated as a diameter: Size 4 gives a scale of 2 on each axis.
             _currentArea.transform.localScale = _skillAttribute.MainAttribute.Size / 2 * Vector2.one;
@@ -96,7 +96,7 @@ namespace MagicSystem
         private void HandlePull()
         {
             if (ConstantData.currentGameState != GameState.GameplayState) return;
-            if ((int)ConstantData.OwnSkillLevels[(int)SkillId.GravityField] == 0) return;
+            if ((int)ConstantData.OwnSkillLevels[(int)SkillTypeEnum.GravityField] == 0) return;
             if (_currentEnemiesHitList.Count <= 0) return;
             if (_currentArea == null) return;
             // The loop runs over a copy because out-of-range enemies are removed from the list

@@ -134,7 +134,7 @@ namespace MagicSystem
         {
             // The owned skill level indexes particlePrefabs, so the array needs an entry for every
             // reachable level.
-            var currentLevel = (int)ConstantData.OwnSkillLevels[PlayerSkillEnum.SpiritEarth];
+            var currentLevel = (int)ConstantData.OwnSkillLevels[(int)SkillTypeEnum.Spirit];
             
             _currentParticle = MasterObjectPooler.Instance.GetObject(particlePrefabs[currentLevel].name, Vector2.zero).GetComponent<PoolableMonoBehaviour>();
             _currentParticle.transform.SetParent(_particleRefStruct.refGameObject.transform);

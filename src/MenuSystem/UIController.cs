@@ -102,18 +102,18 @@ namespace MenuSystem
             _currentMenuUIList[(int)UIType.Temple] = templeController;
             _currentMenuUIList[(int)UIType.Tavern] = tavernController;
             _currentMenuUIList[(int)UIType.Windmill] = windmillController;
-            _currentMenuUIList[(int)UIType.BestiaryMenu] = bestiaryMenuController;
-            _currentMenuUIList[(int)UIType.OptionMenu] = optionMenuController;
-            _currentMenuUIList[(int)UIType.PrepareScreen] = prepareScreenController;
+            _currentMenuUIList[(int)UIType.Bestiary] = bestiaryMenuController;
+            _currentMenuUIList[(int)UIType.Option] = optionMenuController;
+            _currentMenuUIList[(int)UIType.Prepare] = prepareScreenController;
             _currentMenuUIList[(int)UIType.GameplayHUD] = gameplayHUDController;
             _currentMenuUIList[(int)UIType.ItemSelection] = itemSelectionController;
             _currentMenuUIList[(int)UIType.ChestOpenMenu] = chestOpenMenuController;
             _currentMenuUIList[(int)UIType.PauseMenu] = pauseMenuController;
             _currentMenuUIList[(int)UIType.SummaryScreen] = summaryScreenController;
-            _currentMenuUIList[(int)UIType.ConfirmDialog] = confirmDialogController;
-            _currentMenuUIList[(int)UIType.OKDialog] = okDialogController;
-            _currentMenuUIList[(int)UIType.CreditsMenu] = creditsMenuController;
-            _currentMenuUIList[(int)UIType.TutorialMenu] = tutorialMenuController;
+            _currentMenuUIList[(int)UIType.Confirmation] = confirmDialogController;
+            _currentMenuUIList[(int)UIType.OK] = okDialogController;
+            _currentMenuUIList[(int)UIType.Credits] = creditsMenuController;
+            _currentMenuUIList[(int)UIType.Tutorial] = tutorialMenuController;
         }
 
         public void Setup(GameStateController gameStateController)
@@ -242,7 +242,7 @@ namespace MenuSystem
         /// Locks now and unlocks after the given delay; with isIgnoreTimeScale the delay still runs
         /// while time scale is zero.
         /// </summary>
-        public void SetLockInputDuration(float duration, bool isIgnoreTimeScale = false)
+        public void SetLockInputDuration(float duration = 0.1f, bool isIgnoreTimeScale = false)
         {
             SetIsLockInput(true);
             SetDurationUnlockInput(duration, isIgnoreTimeScale);
@@ -373,7 +373,7 @@ namespace MenuSystem
         }
 
         public void SetupConfirmEvent(UnityAction confirmEvent, UnityAction cancelEvent,
-            string displayText, bool isRequiredPlayCloseAnimation, bool isRequiredToCloseMenu)
+            string displayText, bool isRequiredPlayCloseAnimation = true, bool isRequiredToCloseMenu = true)
         {
             confirmDialogController.SetupButtonEvent(confirmEvent, cancelEvent
                 , displayText, isRequiredPlayCloseAnimation, isRequiredToCloseMenu);

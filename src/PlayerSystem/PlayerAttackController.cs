@@ -1,3 +1,4 @@
+using CombatSystem;
 using MenuSystem;
 using UnityEngine;
 using Utilities;

@@ -174,7 +174,7 @@ namespace PlayerSystem
         /// A duration of 0 means use the default. The direction is away from startPoint; if the
         /// player stands on startPoint the normalized vector is zero and no move happens.
         /// </summary>
-        public void HandleBounce(Vector2 startPoint, float bounceDistance, float duration = 0)
+        public void HandleBounce(Vector2 startPoint, float bounceDistance = 1, float duration = 0)
         {
             if (!gameObject.activeSelf)
                 return;

@@ -115,7 +115,8 @@ namespace PlayerSystem
         {
             float oldHp = PlayerDataManager.Instance.GetCurrentHealth();
 
-            EntityType target = isDirectDamage ? EntityType.DirectDamageReceiver : EntityType.NormalReceiver;
+            // Direct damage skips the defense reduction that CalculateDamage applies to the Player type.
+            EntityType target = isDirectDamage ? EntityType.Enemy : EntityType.Player;
 
             float newHp = CombatHelper.CalculateHpAfterDamaged(damage, oldHp, target);
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LeanTweenExt;
 using UnityEngine;
 using CombatSystem;
 using Utilities;

@@ -4,7 +4,6 @@ using AudioSystem;
 using CameraSystem;
 using CombatSystem;
 using FactorySystem;
-using LeanTweenExt;
 using PlayerSystem;
 using UnityEngine;
 using Utilities;

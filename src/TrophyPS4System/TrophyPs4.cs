@@ -1,9 +1,6 @@
-using AchievementsDisplaySystem.Scripts;
-using FinalMenuProcessSystem.Scripts;
 using ItemSystem;
 using MenuSystem;
 using SaveSystem;
-using ScriptableSystem;
 using UnityEngine;
 using Utilities;
 

@@ -57,13 +57,13 @@ namespace Utilities
         public static int[] CorruptionLevels = new int[Enum.GetValues(typeof(ItemSystem.CorruptionSystem.CorruptionTypeEnum)).Length];
         
         // Store Stage
-        public static bool[] UnlockedStage = new bool[Enum.GetValues(typeof(StageSelectionMenu.StageEnum)).Length];
+        public static bool[] UnlockedStage = new bool[Enum.GetValues(typeof(MenuSystem.StageSelectionMenu.StageEnum)).Length];
         /// <summary>
         /// Flag for showing the stage unlock notice.
         /// </summary>
         public static bool IsShowStageUnlocked = false;
 
-        public static int[] BuildingLevel = new int[Enum.GetValues(typeof(BuildingHub.BuildingTypeEnum)).Length];
+        public static int[] BuildingLevel = new int[Enum.GetValues(typeof(MenuSystem.BuildingHub.BuildingTypeEnum)).Length];
         /// <summary>
         /// Starts true so the first shop visit refreshes it.
         /// </summary>

@@ -1,4 +1,3 @@
-using BestiarySystem;
 using FactorySystem;
 using ItemSystem;
 using MenuSystem;

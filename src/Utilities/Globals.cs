@@ -344,13 +344,13 @@ namespace Utilities
         public static string SfxEnemiesSkeletonDies = "Sound/Monster_Sound_Effect/skeleton-dies"; 
         public static string SfxEnemiesSkullDies = "Sound/Monster_Sound_Effect/skull-dies"; 
         // SFX Bosses 
-        public static string SfxEnemiesChickenBossDies = "Sound/Monster_Sound_Effect/chicken-dies"; 
+        public static string SfxEnemiesChickenBossDies = "Sound/Monster_Sound_Effect/chicken-dies#boss"; 
         public static string SfxAvengerBossGetsHit = "Sound/Monster_Sound_Effect/boss-avenger-gets-hit"; 
         public static string SfxAvengerBossDies = "Sound/Monster_Sound_Effect/boss-avenger-dies"; 
         public static string SfxAvengerBossChargeAttack = "Sound/Monster_Sound_Effect/boss-avenger-charging-attack"; 
         public static string SfxLichBossGetsHit = "Sound/Monster_Sound_Effect/boss-lich-gets-hit"; 
         public static string SfxLichBossDies = "Sound/Monster_Sound_Effect/boss-lich-dies"; 
-        public static string SfxBossSlamsTheFloor = "Sound/Monster_Sound_Effect/boss-lich-gets-hit"; 
+        public static string SfxBossSlamsTheFloor = "Sound/Monster_Sound_Effect/boss-lich-gets-hit#boss-slams-the-floor"; 
         public static string SfxMassOfMadnessFarts = "Sound/Monster_Sound_Effect/boss-massofmadness-farts"; 
         public static string SfxVampireBossSpawnsBats = "Sound/Monster_Sound_Effect/boss-vampire-spawn-bats"; 
         public static string SfxVampireBossShoots = "Sound/Monster_Sound_Effect/boss-vampire-shots"; 
@@ -383,7 +383,7 @@ namespace Utilities
         // SFX Player
         public static string SfxPlayerGetExp = "Sound/Megaloot_Sound_Effect/get-exp";
         public static string SfxPlayerGetHealMale = "Sound/Monster_Sound_Effect/player-get-healing";
-        public static string SfxPlayerGetHealFemale = "Sound/Monster_Sound_Effect/player-get-healing";
+        public static string SfxPlayerGetHealFemale = "Sound/Monster_Sound_Effect/player-get-healing#female";
         public static string SfxPlayerPickupWood = "Sound/Megaloot_Sound_Effect/get-wood";
         public static string SfxPlayerPickupIron = "Sound/Megaloot_Sound_Effect/get-iron";
         public static string SfxPlayerPickupCoin = "Sound/Megaloot_Sound_Effect/get-coin";
@@ -411,39 +411,39 @@ namespace Utilities
         public static string SfxPlayerShootsShield = "Sound/Megaloot_Sound_Effect/shooting-shield";
         public static string SfxPlayerShootsKnife = "Sound/Megaloot_Sound_Effect/shooting-knife";
         public static string SfxPlayerIceBlast = "Sound/Megaloot_Sound_Effect/player-punch";
-        public static string SfxPlayerFireRun = "Sound/Monster_Sound_Effect/boss-patipuppeteer-fireburst";
+        public static string SfxPlayerFireRun = "Sound/Monster_Sound_Effect/boss-patipuppeteer-fireburst#player-fire-run";
         //Magic
-        public static string SfxPlayerFireMagic = "Sound/Monster_Sound_Effect/boss-antqueen-toxic-gas";
+        public static string SfxPlayerFireMagic = "Sound/Monster_Sound_Effect/boss-antqueen-toxic-gas#player-fire-magic";
         public static string SfxPlayerWindMagic = "Sound/Megaloot_Sound_Effect/wind-magic";
-        public static string SfxPlayerWindSpinMagic = "Sound/Monster_Sound_Effect/boss-massofmadness-dash";
-        public static string SfxPlayerThunderMagic = "Sound/Monster_Sound_Effect/boss-avenger-charging-attack";
+        public static string SfxPlayerWindSpinMagic = "Sound/Monster_Sound_Effect/boss-massofmadness-dash#player-wind-spin-magic";
+        public static string SfxPlayerThunderMagic = "Sound/Monster_Sound_Effect/boss-avenger-charging-attack#player-thunder-magic";
         public static string SfxPlayerTornadoMagic = "Sound/Megaloot_Sound_Effect/tornado-magic";
         public static string SfxPlayerThrowMagic = "Sound/Megaloot_Sound_Effect/throw-magic";
         public static string SfxPlayerPuddleMagic = "Sound/Monster_Sound_Effect/Bubbling_Sound";
         public static string SfxPlayerGravityField = "Sound/Megaloot_Sound_Effect/gravity-field";
-        public static string SfxPlayerAlchemist = "Sound/Monster_Sound_Effect/boss-patipuppeteer-gets-hit";
+        public static string SfxPlayerAlchemist = "Sound/Monster_Sound_Effect/boss-patipuppeteer-gets-hit#player-alchemist";
         public static string SfxPlayerFrontSlash = "Sound/Megaloot_Sound_Effect/slice-air";
         public static string SfxPlayerSpirit = "Sound/Megaloot_Sound_Effect/summon-spirit";
         public static string SfxPlayerLifeSeed = "Sound/Megaloot_Sound_Effect/spawn-seed";
-        public static string SfxPlayerMissile = "Sound/Monster_Sound_Effect/enemy-gets-hit";
+        public static string SfxPlayerMissile = "Sound/Monster_Sound_Effect/enemy-gets-hit#player-missile";
         public static string SfxPlayerManaOrbExplosion = "Sound/Megaloot_Sound_Effect/orb-explosion";
         public static string SfxPlayerStoneGaze = "Sound/Monster_Sound_Effect/vampire-antiheal-charging";
-        public static string SfxPlayerDarkVeilOn = "Sound/Monster_Sound_Effect/player-shield-on";
-        public static string SfxPlayerDarkVeilGettingHit = "Sound/Monster_Sound_Effect/player-shield-getting-hit";
-        public static string SfxPlayerDarkVeilOff = "Sound/Monster_Sound_Effect/player-shield-off-second-version";
+        public static string SfxPlayerDarkVeilOn = "Sound/Monster_Sound_Effect/player-shield-on#dark-veil";
+        public static string SfxPlayerDarkVeilGettingHit = "Sound/Monster_Sound_Effect/player-shield-getting-hit#dark-veil";
+        public static string SfxPlayerDarkVeilOff = "Sound/Monster_Sound_Effect/player-shield-off-second-version#dark-veil";
         public static string SfxPlayerGarlicOn = "Sound/Monster_Sound_Effect/summon-garlic";
         public static string SfxPlayerGarlicGettingHit = "Sound/Megaloot_Sound_Effect/cutting-plant";
-        public static string SfxPlayerLightningField = "Sound/Monster_Sound_Effect/boss-avenger-gets-hit";
+        public static string SfxPlayerLightningField = "Sound/Monster_Sound_Effect/boss-avenger-gets-hit#player-lightning-field";
         public static string SfxPlayerStarfall = "Sound/Monster_Sound_Effect/spell";
         public static string SfxPlayerMetalBladeAppears = "Sound/Megaloot_Sound_Effect/metal-blade-rotating";
-        public static string SfxPlayerSummonMelee = "Sound/Monster_Sound_Effect/boss-vampire-spawn-bats";
+        public static string SfxPlayerSummonMelee = "Sound/Monster_Sound_Effect/boss-vampire-spawn-bats#player-summon-melee";
         public static string SfxPlayerWispIn = "Sound/Megaloot_Sound_Effect/wisp-in";
         public static string SfxPlayerWispOut = "Sound/Megaloot_Sound_Effect/wisp-out";
         public static string SfxPlayerGroundShaking = "Sound/Megaloot_Sound_Effect/ground-shaking";
         public static string SfxPlayerAbsoluteZero = "Sound/Monster_Sound_Effect/antiheal-pop";
         public static string SfxPlayerMagic = "Sound/Megaloot_Sound_Effect/general-magic";
         // SFX Event
-        public static string SfxGame54321 = "Sound/Monster_Sound_Effect/spawning-mob-sound";
+        public static string SfxGame54321 = "Sound/Monster_Sound_Effect/spawning-mob-sound#game-54321";
         public static string SfxGameBossIncoming = "Sound/Monster_Sound_Effect/boss-incoming";
  
         //SaveFile String

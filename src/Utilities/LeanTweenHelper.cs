@@ -18,9 +18,11 @@ namespace Utilities
         /// <summary>
         /// Example: 30 frames at 60 fps gives 0.5 s.
         /// </summary>
-        public static float ConvertFrameToSeconds(float targetFrame, float framePerSec)
+        public static float ConvertFrameToSeconds(this float frames, float fps = 30f)
         {
-            return targetFrame / framePerSec;
+            return frames / fps;
         }
+
+        public static float ConvertFrameToSeconds(this int frames, float fps = 30f) => ConvertFrameToSeconds((float)frames, fps);
     }
 }

@@ -61,7 +61,7 @@ namespace Utilities
         /// Draws count distinct indices from 0 up to (max - min), each weighted by
         /// DeterminedWeight. Indices below ownCount are bonuses and the rest are skills.
         /// </summary>
-        public static List<int> GetWeightedRandomIntList(int min, int max, int count, int ownCount, bool isGarunteed)
+        public static List<int> GetWeightedRandomIntList(int min, int max, int count, int ownCount, bool isGarunteed = false)
         {
             List<int> availableList = new List<int>();
             
@@ -129,7 +129,7 @@ namespace Utilities
             if (index < ownCount)
             {
                 int bonusIndex = ItemDataManager.Instance.CompareBonusIndex(isOwn, index);
-                BonusDetailSciptableObject bonus = ItemDataManager.Instance.GetBonusDetail(bonusIndex);
+                BonusDetailScriptableObject bonus = ItemDataManager.Instance.GetBonusDetail(bonusIndex);
 
                 switch (bonus.bonusType)
                 {
@@ -162,7 +162,7 @@ namespace Utilities
                 {
                     // Weapons skip the sync and tier terms. For example, level 2 gives 4 + 2*2 =
                     // 8.
-                    return 4 + ConstantData.OwnSkillLevels[(int)skill.SkillTypeEnum] * 2;
+                    return 4 + (int)ConstantData.OwnSkillLevels[(int)skill.SkillTypeEnum] * 2;
                 }
 
                 for (int i = 0; i < syncableSkills.Count; i++)
@@ -177,7 +177,7 @@ namespace Utilities
                 // 21. A tier-2 skill at level 1 with one owned syncable skill gives 2 + 14 + 2 =
                 // 18.
                 returned += Mathf.Clamp(ItemDataManager.Instance.GetSkillTier((int)skill.SkillTypeEnum) * 7, 7, 21);
-                returned += ConstantData.OwnSkillLevels[(int)skill.SkillTypeEnum] * 2;
+                returned += (int)ConstantData.OwnSkillLevels[(int)skill.SkillTypeEnum] * 2;
                 return returned;
             }
         }

@@ -7,7 +7,6 @@ using UnityEngine.Animations;
 using Utilities;
 using SkillSystem;
 using PlayerSystem;
-using UpgradeSystem;
 using AudioSystem;
 
 namespace WeaponSystem

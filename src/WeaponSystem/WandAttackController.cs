@@ -4,7 +4,6 @@ using UnityEngine;
 using Utilities;
 using SkillSystem;
 using PlayerSystem;
-using UpgradeSystem;
 using AudioSystem;
 
 namespace WeaponSystem

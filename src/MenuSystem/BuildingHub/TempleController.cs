@@ -572,9 +572,8 @@ namespace MenuSystem.BuildingHub
 
       AudioController.Instance.PlayOneShotSfx(Globals.SfxMenuEnter);
       UIController.instance.CloseMenu();
-      // A negative change opens the church and any other value opens the blacksmith; these are the
-      // temple's neighbours.
-      UIController.instance.ShowMenu(changeIndex < 0 ? UIType.Church : UIType.Blacksmith);
+      // A negative change opens the marketplace and any other value opens the blacksmith.
+      UIController.instance.ShowMenu(changeIndex < 0 ? UIType.Marketplace : UIType.Blacksmith);
     }
 
     public void OnToggleTabButton()

@@ -1,6 +1,5 @@
 using AudioSystem;
 using InputSystem;
-using UISystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;

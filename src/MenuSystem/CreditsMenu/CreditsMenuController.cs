@@ -1,7 +1,6 @@
 using AudioSystem;
 using InputSystem;
 using TransitionSystem;
-using UISystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;

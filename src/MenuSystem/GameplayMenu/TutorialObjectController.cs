@@ -1,5 +1,4 @@
 using TMPro;
-using UISystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;

@@ -21,7 +21,7 @@ namespace MenuSystem.LoadingScreen
         /// </summary>
         public void CloseLoading(UnityAction events)
         {
-            TransitionController.Instance.StartFade(halfFadeOutDuration: 0.5f, stayDuration: 0.5f, inDuration: 0.5f, easeType: LeanTweenType.linear);
+            TransitionController.Instance.StartFade(fadeInDuration: 0.5f, stayDuration: 0.5f, fadeOutDuration: 0.5f, tweenType: LeanTweenType.linear);
             LeanTween.delayedCall(0.5f, () => {
                 events?.Invoke();
                 rootObject.SetActive(false);

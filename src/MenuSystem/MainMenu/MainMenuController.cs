@@ -439,7 +439,7 @@ namespace MenuSystem.MainMenu
 
             // The application quits after 0.5 s, which matches the half fade-out duration, so the
             // screen is dark when the quit happens.
-            TransitionController.Instance.StartFade(halfFadeOutDuration: 0.5f, stayDuration: 2, inDuration: 0.5f, easeType: LeanTweenType.linear);
+            TransitionController.Instance.StartFade(fadeInDuration: 0.5f, stayDuration: 2, fadeOutDuration: 0.5f, tweenType: LeanTweenType.linear);
             LeanTween.delayedCall(0.5f, () => {
                 Application.Quit();
             });

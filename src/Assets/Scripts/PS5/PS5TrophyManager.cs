@@ -5,7 +5,7 @@ namespace Assets.Scripts.PS5
     /// <summary>
     /// A singleton that holds no members of its own.
     /// </summary>
-    public class PS5TrophyManager:Singleton<PS5TrophyManager>
+    public class PS5TrophyManager:SingletonMonoBehaviour<PS5TrophyManager>
     {
     }
 }

@@ -1,10 +1,8 @@
 using CombatSystem;
-using EditorUtilities;
 using EntitySystem;
 using EXPSystem;
 using ItemSystem.CorruptionSystem;
 using MenuSystem;
-using TimelineSystem;
 using UnityEngine;
 using Utilities;
 using Random = UnityEngine.Random;

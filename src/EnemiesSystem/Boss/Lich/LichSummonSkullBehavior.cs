@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using CombatSystem;
-using EditorUtilities;
 using EntitySystem;
 using FactorySystem;
 using ItemSystem;

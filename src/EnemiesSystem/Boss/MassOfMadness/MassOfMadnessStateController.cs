@@ -103,7 +103,7 @@ namespace EnemiesSystem.Boss.MassOfMadness
             _animationController.SetEnableFlip(false);
             _animationController.PlayAnimation(MassOfMadnessAnimationEnum.Dead, -1f);
 
-            ConstantData.IsUnlockBestiaryEntries[(int)BestiaryEntryEnum.MassOfMadness] = true;
+            ConstantData.IsUnlockBestiaryEntries[(int)EnemyEntityEnum.MassOfMadnessBoss] = true;
             ConstantData.EnemiesKillCount++;
             ConstantData.KillBossCount++;
 

@@ -10,5 +10,9 @@ namespace EnemiesSystem.Boss.Puppeteer
     public struct PuppeteerArenaGroupStruct
     {
         public GameObject groupParentGameObject;
+        /// <summary>
+        /// Each group holds one parent object and any number of patterns.
+        /// </summary>
+        public PuppeteerArenaGroupPatternStruct[] patternStructList;
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BulletSystem;
 using CombatSystem;
 using DataManagerSystem;
-using EnemiesSystem.Status.Data;
 using ItemSystem.CorruptionSystem;
 using QFSW.MOP2;
 using UnityEngine;
@@ -194,7 +193,7 @@ namespace EnemiesSystem.Boss.Puppeteer
             script.SetupEnemyBullet(bulletDamage * (1 + 
                               ItemDataManager.Instance.GetCorruptionDetail(CorruptionTypeEnum.BossDamage)
                                   .GetCurrentCorruptionValue() / 100),spawnPos,
-                CombatHelper.GetPlayerPositionVector2(),bulletSpeed:3);
+                CombatHelper.GetPlayerPositionVector2(),duration:3);
                 
             // Only the latest id is kept; each call replaces it, so cancelling this one ends the
             // chain.

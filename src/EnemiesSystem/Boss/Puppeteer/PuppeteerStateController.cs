@@ -1,5 +1,4 @@
 using AudioSystem;
-using BossSystem.StateControllerDatas;
 using FactorySystem;
 using ItemSystem;
 using PlayerSystem;

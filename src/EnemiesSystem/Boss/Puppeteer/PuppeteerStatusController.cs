@@ -1,9 +1,6 @@
 using AudioSystem;
-using BossSystem.StateControllerDatas;
 using CombatSystem;
 using EntitySystem;
-using EnemySystem.Bestiary;
-using EnemiesSystem.Status.Data;
 using EXPSystem;
 using ItemSystem.CorruptionSystem;
 using MenuSystem;

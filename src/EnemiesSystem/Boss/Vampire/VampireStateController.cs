@@ -80,7 +80,7 @@ namespace EnemiesSystem.Boss.Vampire
 
             // Kill stats and bestiary are updated at the moment of death, before the delayed
             // drops.
-            ConstantData.IsUnlockBestiaryEntries[(int)BestiaryEntryEnum.VampireLord] = true;
+            ConstantData.IsUnlockBestiaryEntries[(int)ItemSystem.EnemyEntityEnum.VampireBoss] = true;
             ConstantData.EnemiesKillCount++;
             ConstantData.KillBossCount++;
             AchievementHelper.CheckKillCount();

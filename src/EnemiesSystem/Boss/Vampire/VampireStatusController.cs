@@ -1,6 +1,5 @@
 using Assets.Scripts.CollectSystem;
 using AudioSystem;
-using ControllerSystem;
 using CombatSystem;
 using DataManagerSystem;
 using EntitySystem;
@@ -8,7 +7,6 @@ using EXPSystem;
 using ItemSystem;
 using MenuSystem;
 using PlayerSystem;
-using SettingSystem;
 using UnityEngine;
 using Utilities;
 
@@ -68,7 +66,7 @@ namespace EnemiesSystem.Boss.Vampire
 
 
             // A corruption value of 25 gives a factor of 1.25, so a base of 1000 HP becomes 1250.
-            float increasePercent = 1f + (ItemDataManager.Instance.GetCorruptionDetail(CorruptionSystem.CorruptionTypeEnum.BossMaxHp)
+            float increasePercent = 1f + (ItemDataManager.Instance.GetCorruptionDetail(ItemSystem.CorruptionSystem.CorruptionTypeEnum.BossMaxHp)
                 .GetCurrentCorruptionValue() / 100f);
 
             _currentStat.health *= increasePercent;
@@ -99,7 +97,7 @@ namespace EnemiesSystem.Boss.Vampire
 
             // Maximum health is recomputed with the same formula as ResetVariable, so the bar
             // ratio runs from 1 down to 0 or below.
-            float maxHealth = baseStat.health * (1f + ItemDataManager.Instance.GetCorruptionDetail(CorruptionSystem.CorruptionTypeEnum.BossMaxHp)
+            float maxHealth = baseStat.health * (1f + ItemDataManager.Instance.GetCorruptionDetail(ItemSystem.CorruptionSystem.CorruptionTypeEnum.BossMaxHp)
                 .GetCurrentCorruptionValue() / 100f);
             UIController.instance.UpdateBossHealthBar(_currentStat.health / maxHealth);
 

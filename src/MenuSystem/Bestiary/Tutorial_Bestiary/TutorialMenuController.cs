@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using AudioSystem;
 using TutorialSystem;
-using TutorialSystem.Tutorial_Data;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>The assets the game loads through Addressables: the UI prefab, the master pool prefab and its pools.</summary>
+    internal static class GameAssets
+    {
+        public const string UiKey = "UIController";
+        public const string MasterPoolKey = "MasterObjectPool";
+
+        /// <summary>The pooled audio source that SFXController plays one-shot sounds from (pool named after it).</summary>
+        public static GameObject SfxSource { get; private set; }
+
+        public static void Register()
+        {
+            Host.RegisterAsset(UiKey, Host.BuildAsset(UiPrefab.Build));
+            SfxSource = Host.BuildAsset(() =>
+            {
+                GameObject source = Make.Obj("SfxSource");
+                Make.Add<AudioSource>(source);
+                return source;
+            });
+        }
+    }
+}
