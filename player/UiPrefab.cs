@@ -33,39 +33,18 @@ namespace Player
         {
             GameObject canvas = Make.Obj("UIController", (Transform)null, true, true);
 
-            var mainMenu = MainMenu(canvas);
-            var weaponSelection = Menu<WeaponSelectionMenuController>(canvas, "WeaponSelectionMenu", typeof(WeaponSelectionInputHandler));
-            var stageSelection = Menu<StageSelectionMenuController>(canvas, "StageSelectionMenu", typeof(StageSelectionInputHandler));
-            var characterSelection = Menu<CharacterSelectionMenuController>(canvas, "CharacterSelectionMenu", typeof(CharacterSelectionInputHandler));
-            Make.Set(mainMenu, "characterSelectionMenuController", characterSelection);
-            Make.Set(characterSelection, "weaponSelectionMenuController", weaponSelection);
-            Make.Set(weaponSelection, "characterSelectionMenuController", characterSelection);
-            Make.Set(weaponSelection, "stageSelectionMenuController", stageSelection);
-            Make.Set(stageSelection, "weaponSelectionMenuController", weaponSelection);
-
-            return Make.Add<UIController>(canvas,
-                ("mainMenuController", mainMenu),
-                ("buildingHubController", Menu<BuildingHubController>(canvas, "BuildingHub", typeof(BuildingHubInputHandler))),
-                ("townHallController", Menu<TownHallController>(canvas, "TownHall", typeof(TownHallInputHandler))),
-                ("blacksmithController", Menu<BlacksmithController>(canvas, "Blacksmith", typeof(BlacksmithInputHandler))),
-                ("marketplaceController", Menu<MarketplaceController>(canvas, "Marketplace", typeof(MarketplaceInputHandler))),
-                ("templeController", Menu<TempleController>(canvas, "Temple", typeof(TempleInputHandler))),
-                ("tavernController", Menu<TavernController>(canvas, "Tavern", typeof(TavernInputHandler))),
-                ("windmillController", Menu<WindmillController>(canvas, "Windmill", typeof(WindmillInputHandler))),
-                ("bestiaryMenuController", Menu<BestiaryMenuController>(canvas, "BestiaryMenu", typeof(BestiaryMenuInputHandler))),
-                ("optionMenuController", Menu<OptionMenuController>(canvas, "OptionMenu", typeof(OptionMenuInputHandler))),
-                ("creditsMenuController", Menu<CreditsMenuController>(canvas, "CreditsMenu")),
-                ("tutorialMenuController", Menu<TutorialMenuController>(canvas, "TutorialMenu", typeof(TutorialMenuInputHandler))),
-                ("prepareScreenController", Menu<PrepareScreenController>(canvas, "PrepareScreen")),
-                ("gameplayHUDController", Menu<GameplayHUDController>(canvas, "GameplayHUD")),
-                ("itemSelectionController", Menu<ItemSelectionController>(canvas, "ItemSelection", typeof(ItemSelectionInputHandler))),
-                ("chestOpenMenuController", Menu<ChestOpenMenuController>(canvas, "ChestOpenMenu", typeof(ChestOpenMenuInputHandler))),
-                ("pauseMenuController", Menu<PauseMenuController>(canvas, "PauseMenu")),
-                ("summaryScreenController", Menu<SummaryScreenController>(canvas, "SummaryScreen")),
-                ("confirmDialogController", Menu<ConfirmDialogController>(canvas, "ConfirmDialog", typeof(ConfirmDialogInputHandler))),
-                ("okDialogController", Menu<OKDialogController>(canvas, "OKDialog")),
-                ("saveUIDisplay", Menu<SaveUIDisplay>(canvas, "SaveUIDisplay"))).gameObject;
+            var ui = Make.Add<UIController>(canvas, ("mainMenuController", MainMenu(canvas)));
+            MenuScreens(canvas, ui);
+            GameplayScreens(canvas, ui);
+            Host.FillPlaceholders(ui, canvas.transform, 3);
+            return canvas;
         }
+
+        /// <summary>The menu screens: selection menus, town buildings, bestiary, options, tutorial, credits, dialogs.</summary>
+        static partial void MenuScreens(GameObject canvas, UIController ui);
+
+        /// <summary>The screens of a run: prepare, HUD, level-up pick, chest, pause, summary.</summary>
+        static partial void GameplayScreens(GameObject canvas, UIController ui);
 
         /// <summary>
         /// A menu: an object holding the controller (and its input handler), an inactive root object the

@@ -20,7 +20,7 @@ namespace TMPro
             set => m_text = value ?? "";
         }
 
-        string IVisibleText.VisibleText => string.IsNullOrEmpty(m_text) ? m_text : s_Tag.Replace(m_text, "");
+        string IVisibleText.VisibleText => string.IsNullOrEmpty(m_text) || color.a <= 0f ? null : s_Tag.Replace(m_text, "");
     }
 
     /// <summary>A TextMesh Pro text on a UI canvas.</summary>

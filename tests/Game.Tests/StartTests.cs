@@ -1,3 +1,4 @@
+using MenuSystem;
 using UnityEngine;
 using Utilities;
 using Xunit;
@@ -7,11 +8,12 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void SplashLoadsTheSavedSettings()
+        public void SplashReachesTheMainMenuWithTheSavedSettings()
         {
             World.Boot();
             World.Save(_ => FBPP.SetFloat(Globals.BGMVolumeSaveString, 0.25f));
-            Host.Run(1f);
+
+            Assert.True(World.RunUntilMenu(UIType.MainMenu));
             Assert.Equal(0.25f, ConstantData.BGMVolume);
         }
     }

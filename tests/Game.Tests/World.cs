@@ -17,6 +17,21 @@ namespace Game.Tests
             Player.Game.Boot(scene);
         }
 
+        /// <summary>The screen on top of UIController's stack, or Non when there is none yet.</summary>
+        public static MenuSystem.UIType Menu
+        {
+            get
+            {
+                var ui = MenuSystem.UIController.instance;
+                if (ui == null) return MenuSystem.UIType.Non;
+                try { return ui.GetCurrentUIType(); }
+                catch (InvalidOperationException) { return MenuSystem.UIType.Non; }
+            }
+        }
+
+        /// <summary>Runs frames until the given screen is on top (at most the given seconds).</summary>
+        public static bool RunUntilMenu(MenuSystem.UIType menu, float seconds = 15f) => Host.RunUntil(() => Menu == menu, seconds);
+
         /// <summary>The save file the game writes (FBPP's file under SaveFolder/0).</summary>
         public static string SaveFile => Path.Combine(Folder, "SaveFolder", "0", "saveFile.txt");
 

@@ -22,6 +22,6 @@ namespace UnityEngine.UI
             set => m_Text = value ?? "";
         }
 
-        string IVisibleText.VisibleText => m_Text;
+        string IVisibleText.VisibleText => color.a > 0f ? m_Text : null;
     }
 }
