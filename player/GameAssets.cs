@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Player
 {
     /// <summary>The assets the game loads through Addressables: the UI prefab, the master pool prefab and its pools.</summary>
-    internal static class GameAssets
+    internal static partial class GameAssets
     {
         public const string UiKey = "UIController";
         public const string MasterPoolKey = "MasterObjectPool";
@@ -20,6 +20,10 @@ namespace Player
                 Make.Add<AudioSource>(source);
                 return source;
             });
+            RunAssets();
         }
+
+        /// <summary>The master pool prefab with its pools and labels, and the prefabs of a run (player, enemies, map, drops, skills, bosses).</summary>
+        static partial void RunAssets();
     }
 }

@@ -42,6 +42,7 @@ namespace Player
             Make.Add<ItemDataManager>(Make.Obj("ItemDataManager"));
             Make.Add<BuildingDataManager>(Make.Obj("BuildingDataManager"));
             Make.Add<PlayerDataManager>(Make.Obj("PlayerDataManager"));
+            Make.Add<PcPlatformApi.GogExtend>(Make.Obj("GogExtend"));
 
             GameObject states = Make.Obj("GameStateController");
             Make.Add<MenuStateController>(Make.Obj("MenuState", states));
@@ -59,6 +60,7 @@ namespace Player
                 ("assetReferenceMasterPoolGameObject", new AssetReferenceGameObject(GameAssets.MasterPoolKey)),
                 ("targetPlatform", Platform.PC));
 
+            DebugPanel.Build();
             foreach (GameObject root in new[] { cameraRoot, states })
                 Host.FillPlaceholders(root, 3);
             GameData.Fill();

@@ -87,6 +87,20 @@ public class DebugController : MonoBehaviour
         achievementCanvasGameObject.SetActive(false);
     }
 
+    private void Update()
+    {
+        // The debug key opens and closes the panel, the achievement key the achievement panel.
+        if (InputSystem.InputMapper.Instance.GetButtonDown(Globals.DebugKey))
+        {
+            _isOpen = !_isOpen;
+            canvasGameObject.SetActive(_isOpen);
+        }
+        if (InputSystem.InputMapper.Instance.GetButtonDown(Globals.DebugAchievementKey))
+        {
+            achievementCanvasGameObject.SetActive(!achievementCanvasGameObject.activeSelf);
+        }
+    }
+
     private void SetupList()
     {
         // Index 0 is normal and 1 is boss; OnEnemyTypeChange and OnSpawnEnemy rely on that order.

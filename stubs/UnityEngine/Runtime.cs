@@ -100,14 +100,21 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => s_Up.Contains(KeyCode.Mouse0 + button);
 
-        /// <summary>"Horizontal" from the arrows and A/D, "Vertical" from the arrows and W/S.</summary>
+        /// <summary>
+        /// "Horizontal" from the arrows and A/D, "Vertical" from the arrows and W/S; the project's axes (its Input
+        /// Manager settings: HorizontalDpad/Joystick, VerticalDpad/Joystick) from the same keys.
+        /// </summary>
         public static float GetAxisRaw(string axisName)
         {
             switch (axisName)
             {
                 case "Horizontal":
+                case "HorizontalDpad":
+                case "HorizontalJoystick":
                     return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
                 case "Vertical":
+                case "VerticalDpad":
+                case "VerticalJoystick":
                     return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
                 default:
                     return 0f;

@@ -660,8 +660,8 @@ namespace MenuSystem.BuildingHub
             AudioController.Instance.PlayOneShotSfx(Globals.SfxMenuEnter);
 
             UIController.instance.CloseMenu();
-            // A negative change goes to the Blacksmith menu and a positive one to the Temple menu.
-            UIController.instance.ShowMenu(changeIndex < 0 ? UIType.Blacksmith : UIType.Temple, false);
+            // A negative change goes to the Windmill menu and a positive one to the Temple menu.
+            UIController.instance.ShowMenu(changeIndex < 0 ? UIType.Windmill : UIType.Temple, false);
         }
 
         public void OnToggleTabButton()

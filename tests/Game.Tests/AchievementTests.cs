@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using AchievementSystem;
+using PcPlatformApi;
+using SkillSystem;
+using UnityEngine;
+using Utilities;
+using Xunit;
+using static AchievementSystem.AchievementEnum;
+
+namespace Game.Tests
+{
+    public class AchievementTests
+    {
+        private static bool[] Unlocked => ConstantData.UnlockedAchievements;
+
+        [Theory]
+        [InlineData(499, 0)]
+        [InlineData(500, 1)]
+        [InlineData(5000, 2)]
+        [InlineData(50_000, 3)]
+        public void KillCountUnlocksEveryTierItReachesAndNeverLocksAgain(int kills, int tiers)
+        {
+            Array.Clear(Unlocked, 0, Unlocked.Length);
+            ConstantData.EnemiesKillCount = kills;
+            AchievementHelper.CheckKillCount();
+            ConstantData.EnemiesKillCount = 0;
+            AchievementHelper.CheckKillCount();
+
+            Assert.Equal(tiers, new[] { Hunter, Destroyer, Annihilator }.Count(a => Unlocked[(int)a]));
+        }
+
+        [Fact]
+        public void PerfectionComesWithTheLastOtherUnlock()
+        {
+            Array.Fill(Unlocked, true);
+            Unlocked[(int)Perfection] = Unlocked[(int)FirstTimer] = Unlocked[(int)Overflow] = false;
+
+            AchievementHelper.CheckDead();
+            Assert.False(Unlocked[(int)Perfection]);
+            ConstantData.CurrentBurstCount = Globals.BurstCountAchievement;
+            AchievementHelper.CheckUseBurst();
+            Assert.True(Unlocked[(int)Perfection]);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void SkillLearningNeedsEverySkillTried(bool allTried)
+        {
+            Array.Clear(Unlocked, 0, Unlocked.Length);
+            Array.Fill(ConstantData.TrySkillLevels, SkillLevelEnum.Beginner);
+            if (!allTried) ConstantData.TrySkillLevels[(int)SkillTypeEnum.LifeSeed] = SkillLevelEnum.NotLearned;
+
+            AchievementHelper.CheckTrySkill();
+            Array.Clear(ConstantData.TrySkillLevels, 0, ConstantData.TrySkillLevels.Length);
+            Assert.Equal(allTried, Unlocked[(int)SkillLearning]);
+        }
+
+        [Fact]
+        public void GogUnlockCheckAndResetGoThroughGalaxy()
+        {
+            World.Boot("Main");
+            Host.Step();
+            var galaxy = GalaxyManager.Instance.StatsAndAchievements;
+            Array.Clear(Unlocked, 0, Unlocked.Length);
+            Unlocked[(int)FirstTimer] = true;
+
+            GogExtend.Instance.UnlockAchievementGog(Hunter);
+            Assert.True(galaxy.GetAchievement(((int)Hunter + 1).ToString()));
+            GogExtend.Instance.CheckUnlockAchievementGog();
+            Assert.Equal(new[] { Hunter }, Enum.GetValues<AchievementEnum>().Where(a => Unlocked[(int)a]));
+            GogExtend.Instance.ResetAchievement();
+            GogExtend.Instance.CheckUnlockAchievementGog();
+            Assert.DoesNotContain(true, Unlocked);
+        }
+    }
+}
