@@ -14,6 +14,7 @@ namespace Player
         {
             string scene = args.Length > 0 ? args[0] : "Splash";
             Game.Boot(scene);
+            Host.Step();
             var commands = new Commands(Console.Out);
             string line;
             while (!Host.HasQuit && (line = Console.In.ReadLine()) != null)

@@ -1,3 +1,4 @@
+using System.Linq;
 using AudioSystem;
 using MenuSystem.LoadingScreen;
 using SaveSystem;
@@ -37,6 +38,9 @@ namespace Player
             var sfx = Make.Child<SFXController>(root, "SFXController");
             Make.Add<AudioSource>(sfx.gameObject);
             Make.Set(sfx, "sfxLoopingSource", GameAssets.SfxSource);
+            // Music long enough for the beat-timed events (a boss entrance waits for a bar's step, 16 steps at 135 bpm).
+            foreach (string field in new[] { "bgmBattle", "bgmBoss" })
+                Make.Set(bgm, field, new[] { 0, 1, 2 }.Select(i => AudioClip.Create(field + i, 44100 * 60, 1, 44100, false)).ToArray());
             Host.FillPlaceholders(root, 3);
             return Make.Add<AudioController>(root, ("bgmController", bgm), ("sfxController", sfx));
         }

@@ -1,11 +1,20 @@
+using System;
+using System.Linq;
 using ChestSystem;
+using EnemiesSystem;
 using ItemSystem;
 using MenuSystem;
+using MenuSystem.Bestiary.Enemy;
 using MenuSystem.GameplayMenu;
+using MenuSystem.ItemSelectionMenu;
 using MenuSystem.PauseSystem;
 using MenuSystem.PrepareScreen;
 using MenuSystem.SummaryScreen;
+using TMPro;
+using TutorialSystem;
 using UnityEngine;
+using UnityEngine.UI;
+using Utilities;
 
 namespace Player
 {
@@ -13,12 +22,67 @@ namespace Player
     {
         static partial void GameplayScreens(GameObject canvas, UIController ui)
         {
-            Make.Set(ui, "prepareScreenController", Menu<PrepareScreenController>(canvas, "PrepareScreen"));
-            Make.Set(ui, "gameplayHUDController", Menu<GameplayHUDController>(canvas, "GameplayHUD"));
-            Make.Set(ui, "itemSelectionController", Menu<ItemSelectionController>(canvas, "ItemSelection", typeof(ItemSelectionInputHandler)));
-            Make.Set(ui, "chestOpenMenuController", Menu<ChestOpenMenuController>(canvas, "ChestOpenMenu", typeof(ChestOpenMenuInputHandler)));
-            Make.Set(ui, "pauseMenuController", Menu<PauseMenuController>(canvas, "PauseMenu"));
-            Make.Set(ui, "summaryScreenController", Menu<SummaryScreenController>(canvas, "SummaryScreen"));
+            Make.Set(ui, "prepareScreenController", Menu<PrepareScreenController>(canvas, "PrepareScreen", null,
+                ("prepareSprites", new[] { "5", "4", "3", "2", "1", "Go" }.Select(n => new Sprite { name = n }).ToArray())));
+            Make.Set(ui, "gameplayHUDController", Menu<GameplayHUDController>(canvas, "GameplayHUD", null,
+                ("topSkillIconPrefab", Host.BuildAsset(() =>
+                {
+                    GameObject icon = Make.Obj("SkillIcon", (Transform)null, true, true);
+                    Make.Add<Image>(icon);
+                    return icon;
+                })),
+                ("bossData", Make.Data<EnemyDataContainer>("BossData", ("dataList", Enum.GetNames(typeof(BossEntityEnum))
+                    .Select(n => Make.Data<EnemyDataScriptableObject>(n, ("enemyName", n))).ToArray()))),
+                ("tutorialScriptableObjects", Make.Data<TutorialScriptableObjects>("Tutorials", ("tutorialDatas", Enum.GetNames(typeof(TutorialEnum))
+                    .Skip(1).Select(n => new TutorialData
+                    {
+                        tutorialTexts = new[] { new TutorialText { tutorialText = Enum.GetNames(typeof(Platform)).Select(p => n + " tutorial").ToArray() } }
+                    }).ToArray()))),
+                ("tutorialPrefabs", Host.BuildAsset(() =>
+                {
+                    GameObject line = Make.Obj("TutorialLine", (Transform)null, true, true);
+                    Make.Add<CanvasGroup>(line);
+                    Make.Child<TextMeshProUGUI>(line, "TutorialText");
+                    Make.Add<TutorialObjectController>(line);
+                    return line;
+                }))));
+
+            var itemSelection = Menu<ItemSelectionController>(canvas, "ItemSelection", typeof(ItemSelectionInputHandler));
+            var skillDetail = (GameObject)Get(itemSelection, "skillDetailPanel");
+            Make.Add<CanvasGroup>(skillDetail);
+            Make.Add<ItemSelectionController>(itemSelection.gameObject,
+                ("itemSelectionButtons", Enumerable.Range(1, 3).Select(i =>
+                    Button<ItemSelectionButton>((GameObject)Get(itemSelection, "itemListPanel"), "Choice" + i, "Choice " + i)).ToArray()),
+                ("rerollButton", Button<CustomizableButton>(Root(itemSelection), "RerollButton", "Reroll")),
+                ("syncDetailControllers", new ItemSelectionSyncDetailController[0]),
+                ("pathControllers", Enumerable.Range(1, 2).Select(i =>
+                {
+                    var path = Button<ItemSelectionPathController>(skillDetail, "Path" + i, "Path " + i);
+                    for (int image = 0; image < 6; image++) Make.Child<Image>(path.gameObject, "PathImage" + image);
+                    return path;
+                }).ToArray()));
+            Make.Set(ui, "itemSelectionController", itemSelection);
+
+            var chest = Menu<ChestOpenMenuController>(canvas, "ChestOpenMenu", typeof(ChestOpenMenuInputHandler));
+            Make.Set(chest, "chestOpenMenuButtonControllerList", new[]
+                { Button<CustomizableButton>(Root(chest), "TakeButton", "Take"), Button<CustomizableButton>(Root(chest), "DiscardButton", "Discard") });
+            Make.Set(ui, "chestOpenMenuController", chest);
+
+            var pause = Menu<PauseMenuController>(canvas, "PauseMenu");
+            var confirmation = (GameObject)Get(pause, "confirmationRootObject");
+            Make.Add<PauseMenuController>(pause.gameObject,
+                ("resumeButton", Button<PauseMenuButton>(Root(pause), "ResumeButton", "Resume")),
+                ("optionButton", Button<PauseMenuButton>(Root(pause), "PauseOptionButton", "Options")),
+                ("quitButton", Button<PauseMenuButton>(Root(pause), "QuitToMenuButton", "Quit to menu")),
+                ("confirmButton", Button<PauseConfirmationButton>(confirmation, "ConfirmQuitButton", "Yes")),
+                ("cancelButton", Button<PauseConfirmationButton>(confirmation, "CancelQuitButton", "No")));
+            Make.Set(ui, "pauseMenuController", pause);
+
+            var summary = Menu<SummaryScreenController>(canvas, "SummaryScreen");
+            Make.Set(summary, "continueButton", Button<SummaryScreenButton>(Root(summary), "ContinueButton", "Continue"));
+            Make.Set(ui, "summaryScreenController", summary);
         }
+
+        private static GameObject Root(MonoBehaviour menu) => (GameObject)Get(menu, "rootObject");
     }
 }

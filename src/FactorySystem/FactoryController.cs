@@ -235,7 +235,7 @@ namespace FactorySystem {
 
         private void SetupHoardMember(Transform parent, EnemyEntityEnum entityEnum, int enemyCount) {
             for (int i = 0; i < enemyCount; i++) {
-                GameObject enemy = MasterObjectPooler.Instance.GetObject(entityEnum.ToString(), parent.position);
+                GameObject enemy = InstantiateRefEnemy(entityEnum.ToString(), parent.position);
                 enemy.transform.SetParent(parent.transform);
 
                 var enemyAnimationController = enemy.GetComponent<EnemyAnimationController>();

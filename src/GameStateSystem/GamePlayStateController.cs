@@ -114,6 +114,7 @@ namespace GameStateSystem
             factoryController.OnTearDown();
             PlayerDataManager.Instance.ResetVariable();
             ItemDataManager.Instance.ClearPool();
+            ItemDataManager.Instance.ResetBonus();
             CameraController.Instance.ResetCamera();
             AudioController.Instance.CancelFade();
             AudioController.Instance.SetCountInterval(false);

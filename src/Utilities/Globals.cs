@@ -212,9 +212,9 @@ namespace Utilities
         public static float DefaultKnockBackDistance = 0.1f;
         public static float DefaultBounceBackDistance = 0.3f;
         /// <summary>
-        /// 1 means enemies move at 100% speed.
+        /// 100 means enemies move at 100% speed.
         /// </summary>
-        public static float DefaultEnemyPercentSpeed = 1f;
+        public static float DefaultEnemyPercentSpeed = 100f;
         /// <summary>
         /// Seconds between repeated contact damage.
         /// </summary>

@@ -257,7 +257,8 @@ namespace UnityEngine
         {
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                bool ui = typeof(RectTransform).IsAssignableFrom(t) || (t.Namespace ?? "").StartsWith("UnityEngine.UI") || t.Namespace == "TMPro";
+                bool ui = typeof(RectTransform).IsAssignableFrom(t) || (t.Namespace ?? "").StartsWith("UnityEngine.UI") || t.Namespace == "TMPro"
+                    || (t == typeof(GameObject) && parent is RectTransform);
                 var go = new GameObject(fieldName, ui);
                 go.transform.SetParent(parent, false);
                 Object result = t == typeof(GameObject) ? go : t == typeof(Transform) || t == typeof(RectTransform) ? (Object)go.transform : go.AddComponent(t);
@@ -357,11 +358,32 @@ namespace UnityEngine
             }
         }
 
+        private static readonly Dictionary<(Type, string), Action<MonoBehaviour>> s_Calls = new Dictionary<(Type, string), Action<MonoBehaviour>>();
+
+        /// <summary>Calls a parameterless message (Update, FixedUpdate, LateUpdate) on every started, active and enabled behaviour.</summary>
         private static void CallAll(string method)
         {
             foreach (MonoBehaviour b in s_Behaviours.ToArray())
-                if (b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled && FindMethod(b.GetType(), method) != null)
-                    CallMessage(b, method, null);
+            {
+                if (!b.m_Started || b.m_Destroyed || !b.isActiveAndEnabled) continue;
+                Action<MonoBehaviour> call = CompiledCall(b.GetType(), method);
+                if (call == null) continue;
+                try { call(b); }
+                catch (Exception e) { LogException(e); }
+            }
+        }
+
+        private static Action<MonoBehaviour> CompiledCall(Type type, string name)
+        {
+            if (s_Calls.TryGetValue((type, name), out var call)) return call;
+            MethodInfo m = FindMethod(type, name);
+            if (m != null && m.GetParameters().Length == 0)
+            {
+                var self = System.Linq.Expressions.Expression.Parameter(typeof(MonoBehaviour));
+                call = System.Linq.Expressions.Expression.Lambda<Action<MonoBehaviour>>(
+                    System.Linq.Expressions.Expression.Call(System.Linq.Expressions.Expression.Convert(self, type), m), self).Compile();
+            }
+            return s_Calls[(type, name)] = call;
         }
 
         /// <summary>Finds a message method on the most derived type that declares it, any visibility.</summary>

@@ -14,6 +14,22 @@ namespace Game.Tests
     {
         private static bool[] Unlocked => ConstantData.UnlockedAchievements;
 
+        [Fact]
+        public void FirstDeathUnlocksFirstTimerWhichIsSavedAndReadAfterARestart()
+        {
+            DebugTests.Open();
+            Assert.False(Unlocked[(int)FirstTimer]);
+            DebugTests.Do("healAndDamageValueInputField", "1000");
+            DebugTests.Do("damageButton");
+            Assert.True(Host.RunUntil(() => ConstantData.currentGameState == GameState.GameOverState, 10f));
+            Assert.True(Unlocked[(int)FirstTimer]);
+
+            Array.Clear(Unlocked, 0, Unlocked.Length);
+            Player.Game.Boot();
+            Assert.True(World.RunUntilMenu(MenuSystem.UIType.MainMenu));
+            Assert.True(Unlocked[(int)FirstTimer]);
+        }
+
         [Theory]
         [InlineData(499, 0)]
         [InlineData(500, 1)]
