@@ -35,6 +35,9 @@ namespace Player
         public static GameObject[] AreaDamage, Particles, BurstParticles;
         public static GameObject ExplosionIndicator, Explosion;
 
+        /// <summary>The master pool prefab (registered under MasterPoolKey); more pools go into its ObjectPoolInitializer's arrays.</summary>
+        public static GameObject MasterPool { get; private set; }
+
         /// <summary>The starting weapons' prefabs, by SkillTypeEnum value (Bow..Knife).</summary>
         public static GameObject[][] WeaponPrefabs;
 
@@ -104,7 +107,7 @@ namespace Player
 
             var weaponLabels = Enumerable.Range(0, WeaponPrefabs.Length).Select(i => Label(WeaponLabel(i), WeaponPrefabs[i])).ToArray();
             var stageLabels = Enumerable.Range(0, AreaDamage.Length).Select(i => Label(StageLabel(i), AreaDamage[i])).ToArray();
-            Host.RegisterAsset(MasterPoolKey, Host.BuildAsset(() =>
+            Host.RegisterAsset(MasterPoolKey, MasterPool = Host.BuildAsset(() =>
             {
                 GameObject go = Make.Obj("MasterObjectPool");
                 Make.Add<MasterObjectPooler>(go);

@@ -21,7 +21,15 @@ namespace Player
                 return source;
             });
             RunAssets();
+            SkillAssets();
+            BossAssets();
         }
+
+        /// <summary>The prefabs of the 45 skills and their pools.</summary>
+        static partial void SkillAssets();
+
+        /// <summary>The six bosses' prefabs, their attack prefabs and pools.</summary>
+        static partial void BossAssets();
 
         /// <summary>The master pool prefab with its pools and labels, and the prefabs of a run (player, enemies, map, drops, skills, bosses).</summary>
         static partial void RunAssets();

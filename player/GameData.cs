@@ -11,7 +11,11 @@ namespace Player
             MenuData();
             RunData();
             SkillData();
+            BossData();
         }
+
+        /// <summary>The six bosses' data.</summary>
+        static partial void BossData();
 
         /// <summary>Buildings, characters, bonuses bought in town, corruption, bestiary, tutorials, credits.</summary>
         static partial void MenuData();

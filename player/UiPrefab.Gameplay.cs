@@ -70,6 +70,7 @@ namespace Player
 
             var pause = Menu<PauseMenuController>(canvas, "PauseMenu");
             var confirmation = (GameObject)Get(pause, "confirmationRootObject");
+            ((Text)Get(pause, "confirmationText")).transform.SetParent(confirmation.transform, false);
             Make.Add<PauseMenuController>(pause.gameObject,
                 ("resumeButton", Button<PauseMenuButton>(Root(pause), "ResumeButton", "Resume")),
                 ("optionButton", Button<PauseMenuButton>(Root(pause), "PauseOptionButton", "Options")),

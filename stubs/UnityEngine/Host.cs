@@ -302,6 +302,8 @@ namespace UnityEngine
             if (c.m_Destroyed) return;
             GameObject go = c.gameObject;
             if (c is IEngineUpdate && !s_EngineComponents.Contains(c)) s_EngineComponents.Add(c);
+            // A deactivated collider leaves its contacts at once (the other side gets its exit), as Unity's 2D physics does.
+            if (c is Collider2D collider && !go.activeInHierarchy) Physics2D.Forget(collider);
             if (!(c is MonoBehaviour b)) return;
             bool active = go.activeInHierarchy;
             if (active && !b.m_Awoken)
