@@ -1,18 +1,43 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DataManagerSystem;
 using SkillSystem;
 using UnityEngine;
+using static SkillSystem.SkillTypeEnum;
 using Object = UnityEngine.Object;
 
 namespace Player
 {
     internal static partial class GameData
     {
+        /// <summary>The skills whose hits do more than damage: slow, stun, knockback, pierce, chain, damage over time (every 0.5 s).</summary>
+        private static readonly Dictionary<SkillTypeEnum, AdditionAttribute> SkillAdditions = new Dictionary<SkillTypeEnum, AdditionAttribute>
+        {
+            [IceBlast] = new AdditionAttribute { slowPower = 50f, slowDuration = 2f },
+            [AbsoluteZero] = new AdditionAttribute { stunPercent = 100f, stunDuration = 2f },
+            [StoneGaze] = new AdditionAttribute { stunPercent = 100f, stunDuration = 1f },
+            [ManaOrb] = new AdditionAttribute { knockBackDistance = 1f },
+            [Garlic] = new AdditionAttribute { knockBackDistance = 1f, spawnObjectDamageFrequency = 0.5f },
+            [GravityField] = new AdditionAttribute { spawnObjectDamageFrequency = 0.5f },
+            [LightningField] = new AdditionAttribute { spawnObjectDamageFrequency = 0.5f },
+            [SparkArrow] = new AdditionAttribute { _isChain = true },
+            [WindBoomerang] = new AdditionAttribute { pierceCount = 1 },
+            [WindCutter] = new AdditionAttribute { pierceCount = -1 },
+            [LeafBlade] = new AdditionAttribute { pierceCount = -1 },
+            [CompassWind] = new AdditionAttribute { pierceCount = -1 },
+            [Whirlwind] = new AdditionAttribute { pierceCount = -1 },
+            [Tornado] = new AdditionAttribute { pierceCount = -1 }
+        };
+
         static partial void SkillData()
         {
             Make.Set(Object.FindObjectOfType<ItemDataManager>(), "skillDetailSciptableObjectList",
                 Enum.GetValues(typeof(SkillTypeEnum)).Cast<SkillTypeEnum>().Select(Skill).ToArray());
+            var controllers = Object.FindObjectOfType<PlayerSkillController>().GetComponentsInChildren<MonoBehaviour>(true);
+            foreach (var skill in GameAssets.SkillFields)
+            foreach (var (field, value) in skill.Value)
+                Make.Set(controllers.First(c => c.GetType().Name == skill.Key + "Controller"), field, value);
         }
 
         /// <summary>
@@ -31,7 +56,8 @@ namespace Player
                 MainAttribute = new MainAttribute
                 {
                     Damage = 5f + 5f * (int)level, SecondaryDamage = 5f, Size = 1f, Amount = 1, Speed = 10, Cooldown = 1f, CriticalDamage = 50f
-                }
+                },
+                AdditionAttribute = SkillAdditions.TryGetValue(skill, out var addition) ? addition : default
             }).ToArray();
             return Make.Data<SkillDetailSciptableObject>(skill.ToString(), ("SkillTypeEnum", skill),
                 ("SkillUnlockRequireList", new SkillTypeEnum[0]), ("SkillAttributeList", levels), ("itemIcon", new Sprite { name = skill + "Icon" }), ("itemCost", 10), ("buildingUnlockRequirement", 1));

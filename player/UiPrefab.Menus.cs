@@ -154,9 +154,12 @@ namespace Player
             GameObject button = Entry<SelectionButton>("SelectionButton", (b, go) =>
                 Text(Part(b, go, "questionMark"), "QuestionMarkText", "???").transform.parent.gameObject.SetActive(false), typeof(Image), typeof(UnityEngine.UI.Button));
             var character = Selection<CharacterSelectionMenuController>(panel, "CharacterSelectionMenu", typeof(CharacterSelectionInputHandler), button, 5, ("rootObject", panel));
+            character.transform.localPosition = new Vector3(-3737f, 0f, 0f);
             Make.Add<Animator>(((Image)Get(character, "currentCharacterImageDisplay")).gameObject);
             var weapon = Selection<WeaponSelectionMenuController>(panel, "WeaponSelectionMenu", typeof(WeaponSelectionInputHandler), button, 5, ("characterSelectionMenuController", character));
+            weapon.transform.localPosition = new Vector3(-3737f, -1016f, 0f);
             var stage = Selection<StageSelectionMenuController>(panel, "StageSelectionMenu", typeof(StageSelectionInputHandler), button, 3, ("weaponSelectionMenuController", weapon));
+            stage.transform.localPosition = new Vector3(-3737f, -1016f, 0f);
             Make.Set(mainMenu, "characterSelectionMenuController", character);
             Make.Set(character, "weaponSelectionMenuController", weapon);
             Make.Set(weapon, "stageSelectionMenuController", stage);

@@ -46,13 +46,14 @@ public static class FBPP
         };
     }
 
-    /// <summary>Takes the config and loads the values from its file (none if the file is missing).</summary>
+    /// <summary>Takes the config and loads the values from its file; a missing file is created empty.</summary>
     public static void Start(FBPPConfig config)
     {
         s_Config = config ?? throw new ArgumentNullException(nameof(config));
         s_Values.Clear();
         string path = config.FullPath;
         if (File.Exists(path)) Parse(Unscramble(File.ReadAllText(path, Encoding.UTF8)));
+        else Save();
     }
 
     public static int GetInt(string key, int defaultValue = 0) =>

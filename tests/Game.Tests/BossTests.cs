@@ -16,6 +16,13 @@ namespace Game.Tests
     {
         private static float Health => PlayerDataManager.Instance.GetCurrentHealth();
 
+        /// <summary>Plays on until the condition holds, taking the first card at each level-up.</summary>
+        private static bool Until(System.Func<bool> condition, float seconds) => Host.RunUntil(() =>
+        {
+            if (World.Menu == UIType.ItemSelection) Host.Press(KeyCode.Z);
+            return condition();
+        }, seconds);
+
         private static string Text(string name) => Host.FindActive(name).Single().GetComponent<Text>().text;
 
         /// <summary>Boots with every stage unlocked and goes Play → character → weapon → the stage (Right moves on, Z confirms) into the HUD.</summary>
@@ -46,13 +53,13 @@ namespace Game.Tests
             var log = new System.IO.StreamWriter("/tmp/boss-" + boss + ".log") { AutoFlush = true }; System.Console.SetOut(log);
             StartRun(stage);
             FactoryController.instance.SetTimer(time - 1);
-            Assert.True(Host.RunUntil(() => Host.FindActive("warningSign").Any() && Text("warningSign") == "BOSS INCOMING", 15), $"{ConstantData.checkSpawnTimer} {ConstantData.secondTimer} {ConstantData.IsBossAlive} {Host.SceneObjects().Count(g => g.name == "warningSign")} {Host.SceneObjects().Count(g => g.name == "RevengerBoss")}");
+            Assert.True(Until(() => Host.FindActive("warningSign").Any() && Text("warningSign") == "BOSS INCOMING", 15), $"{ConstantData.checkSpawnTimer} {ConstantData.secondTimer} {ConstantData.IsBossAlive} {Host.SceneObjects().Count(g => g.name == "warningSign")} {Host.SceneObjects().Count(g => g.name == "RevengerBoss")}");
             FactoryController.instance.ClearEnemy();
-            Assert.True(Host.RunUntil(() => ConstantData.IsBossAlive, 8));
-            GameObject bossObject = Host.FindActive(boss.ToString()).Single();
+            Assert.True(Until(() => ConstantData.IsBossAlive, 8));
+            GameObject bossObject = Host.FindActive(boss.ToString()).Single(g => g.GetComponent<IActor>() != null);
             Assert.Equal(boss.ToString().ToUpper(), Text("warningSign"));
             float health = Health;
-            Assert.True(Host.RunUntil(() => Health < health, 15), $"{boss} did not hurt the player");
+            Assert.True(Until(() => Health < health, 15), $"{boss} did not hurt the player");
             var actor = bossObject.GetComponent<IActor>();
             actor.ReceiveDamage(150f);
             Assert.InRange(Host.FindActive("bossHealthBarImage").Single().GetComponent<Image>().fillAmount, 0.01f, 0.5f);

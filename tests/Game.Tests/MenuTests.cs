@@ -280,7 +280,7 @@ namespace Game.Tests
             Options(6);
             Keys(KeyCode.Z);
             Assert.Equal(UIType.Credits, World.Menu);
-            Assert.Contains(UIHost.VisibleTexts(), t => t.Contains("CREDITS"));
+            Assert.True(Host.RunUntil(() => UIHost.VisibleTexts().Any(t => t.Contains("CREDITS")), 5f));
 
             Keys(KeyCode.Space);
             Assert.Equal(UIType.Option, World.Menu);

@@ -97,12 +97,28 @@ namespace UnityEngine.UI
             return result;
         }
 
-        /// <summary>Whether a UI component is shown: active and enabled, and not under an enabled CanvasGroup of alpha 0.</summary>
+        /// <summary>
+        /// Whether a UI component is shown: active and enabled, not under an enabled CanvasGroup of alpha 0, and not
+        /// moved off the screen (its rectangle in the root canvas, from its size and the local positions of its UI
+        /// parents, lies wholly beyond the screen's half width or half height from the centre).
+        /// </summary>
         public static bool IsShown(Component c)
         {
             if (c == null || !c.gameObject.activeInHierarchy) return false;
             if (c is Behaviour b && !b.enabled) return false;
-            return CanvasGroup.EffectiveAlpha(c.gameObject) > 0f;
+            return CanvasGroup.EffectiveAlpha(c.gameObject) > 0f && OnScreen(c.transform);
+        }
+
+        private static bool OnScreen(Transform t)
+        {
+            Vector2 half = t is RectTransform rect ? rect.sizeDelta / 2f : Vector2.zero;
+            Vector2 position = Vector2.zero;
+            for (; t is RectTransform && t.parent != null; t = t.parent)
+            {
+                position = Vector2.Scale(position, t.localScale) + (Vector2)t.localPosition;
+                half = Vector2.Scale(half, t.localScale);
+            }
+            return Mathf.Abs(position.x) - Mathf.Abs(half.x) <= Screen.width / 2f && Mathf.Abs(position.y) - Mathf.Abs(half.y) <= Screen.height / 2f;
         }
 
         private static bool Reachable(GameObject go) => go != null && go.activeInHierarchy && CanvasGroup.AllowsRaycasts(go);
