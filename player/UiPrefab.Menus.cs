@@ -186,11 +186,21 @@ namespace Player
             GameObject go = Make.Obj(name, canvas, true, true);
             if (inputHandler != null) go.AddComponent(inputHandler);
             GameObject root = Make.Obj("Root", go, false, true);
+            if (!name.EndsWith("Dialog")) Backdrop(root);
             T controller = Make.Add<T>(go, ("rootObject", root));
             widgets(controller, root);
             Colors(controller);
             Host.FillPlaceholders(controller, root.transform, 3);
             return controller;
+        }
+
+        /// <summary>A full-screen opaque background: the page covers the screens under it.</summary>
+        private static void Backdrop(GameObject root)
+        {
+            var image = Make.Child<Image>(root, "Backdrop");
+            image.color = Color.black;
+            ((RectTransform)image.transform).anchorMin = Vector2.zero;
+            ((RectTransform)image.transform).anchorMax = Vector2.one;
         }
 
         /// <summary>

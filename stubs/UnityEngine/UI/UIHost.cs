@@ -82,20 +82,34 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// The text a player sees, in scene order (roots in creation order, each depth first): the non-empty text of
-        /// every active, enabled Text (and other IVisibleText component) that no enclosing CanvasGroup hides with alpha 0.
+        /// every active, enabled Text (and other IVisibleText component) that no enclosing CanvasGroup hides with alpha 0,
+        /// that is on the screen and that no full, opaque Image drawn after it covers.
         /// </summary>
         public static List<string> VisibleTexts()
         {
             var result = new List<string>();
             foreach (GameObject root in Host.SceneObjects().Where(g => g.transform.parent == null && g.activeInHierarchy))
-                foreach (IVisibleText v in root.GetComponentsInChildren<IVisibleText>(false))
+            {
+                var texts = new List<string>();
+                foreach (Component c in root.GetComponentsInChildren<Component>(false))
                 {
-                    if (!(v is Component c) || !IsShown(c)) continue;
+                    if (Covers(c)) texts.Clear();
+                    if (!(c is IVisibleText v) || !IsShown(c)) continue;
                     string text = v.VisibleText;
-                    if (!string.IsNullOrEmpty(text)) result.Add(text);
+                    if (!string.IsNullOrEmpty(text)) texts.Add(text);
                 }
+                result.AddRange(texts);
+            }
             return result;
         }
+
+        /// <summary>
+        /// A shown, opaque Image stretched over its whole parent covers everything drawn before it in its canvas
+        /// (UI draws in hierarchy order, later on top).
+        /// </summary>
+        private static bool Covers(Component c) =>
+            c is Image image && image.transform is RectTransform rect && rect.anchorMin == Vector2.zero && rect.anchorMax == Vector2.one &&
+            image.color.a >= 1f && IsShown(image) && CanvasGroup.EffectiveAlpha(image.gameObject) >= 1f;
 
         /// <summary>
         /// Whether a UI component is shown: active and enabled, not under an enabled CanvasGroup of alpha 0, and not
