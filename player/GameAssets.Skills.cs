@@ -15,7 +15,8 @@ namespace Player
     /// <summary>
     /// The magic skills' prefabs, each named after its skill (the pool name its controller asks for), and the plain
     /// values of each skill controller's serialized fields; their pools join the master pool prefab's magic pools.
-    /// Areas at random spots reach the whole attack range (8); those on the player or on an enemy are small.
+    /// Areas at random spots reach over the whole attack range (8; GravityField's is scaled to half its Size); those on
+    /// the player or on an enemy are small. Each cast ends within the 1 s cooldown, so casts never overlap.
     /// </summary>
     internal static partial class GameAssets
     {
@@ -72,7 +73,7 @@ namespace Player
                 [Wisp] = F(("skillPrefab", Area("Wisp", -1f, 0.5f)), ("wispVisual", Host.BuildAsset(() => Make.Obj("WispVisual"))),
                     ("baseRotateAngle", 10f), ("minDistance", 0.5f), ("maxDistance", 2f)),
                 [BurningBullet] = F(("skillPrefab", Bullet("BurningBullet")), ("roundCount", 2), ("delayBetweenRound", 0.2f), ("minAngleDifference", 45f)),
-                [LeafBlade] = F(("skillPrefab", Bullet("LeafBlade")), ("baseRotateAngle", 90f), ("movingDuration", 0.3f), ("rotateDuration", 0.5f)),
+                [LeafBlade] = F(("skillPrefab", Bullet("LeafBlade")), ("baseRotateAngle", 90f), ("movingDuration", 0.3f), ("rotateDuration", 0.3f)),
                 [DeathBlade] = F(("skillPrefab", Bullet("DeathBlade"))),
                 [MetalBlade] = F(("skillPrefab", Prefab("MetalBlade", go =>
                 {
@@ -82,7 +83,7 @@ namespace Player
                 }, null, false)), ("minAngleDifference", 45f), ("distance", 1f), ("delayBeforeRotate", 0.1f), ("rotateDuration", 0.3f),
                     ("rotateAngle", 360f), ("delayBeforeDisappeared", 0.2f)),
                 [Spirit] = F(("skillPrefab", Plain("Spirit")), ("particlePrefabs", Levels(Plain("SpiritParticle"))), ("startDistance", 1f), ("summonCount", 2f),
-                    ("spawnObjectPrefab", Area("SpiritSpike", -1f, 0.5f)), ("spawnObjectStartDistance", 0.5f), ("spawnObjectSummonCount", 3f),
+                    ("spawnObjectPrefab", Area("SpiritSpike", -1f, 1f)), ("spawnObjectStartDistance", 0.5f), ("spawnObjectSummonCount", 3f),
                     ("spawnObjectAngle", 30f), ("delayBetweenRound", 0.2f), ("maxSize", 3f), ("changeSizeDuration", 0.2f)),
                 [BeamShot] = F(("skillPrefab", new[] { Area("BeamShot", 0.3f, 1.5f) }), ("startDistance", 1f)),
                 [Storm] = F(("skillPrefab", Bullet("Storm")), ("startDistance", 0.5f), ("distanceFromCenter", 0.3f), ("delayBetweenRound", 0.2f)),

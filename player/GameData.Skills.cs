@@ -30,6 +30,7 @@ namespace Player
             [Tornado] = new AdditionAttribute { pierceCount = -1 }
         };
 
+        /// <summary>Every skill's details, and every magic skill controller's prefabs and values from GameAssets.SkillFields.</summary>
         static partial void SkillData()
         {
             Make.Set(Object.FindObjectOfType<ItemDataManager>(), "skillDetailSciptableObjectList",
@@ -42,7 +43,8 @@ namespace Player
 
         /// <summary>
         /// A skill with no prerequisite and one attribute entry per level (Beginner..Ultimate_B): each level needs the one
-        /// before it (both ultimates need the ultimate path) and adds 5 damage.
+        /// before it (both ultimates need the ultimate path) and adds 5 damage. One shot or area a cast, but BurningBullet's
+        /// rounds go out in all 8 of its directions.
         /// </summary>
         private static SkillDetailSciptableObject Skill(SkillTypeEnum skill)
         {
@@ -55,7 +57,8 @@ namespace Player
                 },
                 MainAttribute = new MainAttribute
                 {
-                    Damage = 5f + 5f * (int)level, SecondaryDamage = 5f, Size = 1f, Amount = 1, Speed = 10, Cooldown = 1f, CriticalDamage = 50f
+                    Damage = 5f + 5f * (int)level, SecondaryDamage = 5f, Size = 1f, Amount = skill == BurningBullet ? 8 : 1, Speed = 10, Cooldown = 1f,
+                    CriticalDamage = 50f
                 },
                 AdditionAttribute = SkillAdditions.TryGetValue(skill, out var addition) ? addition : default
             }).ToArray();

@@ -100,13 +100,13 @@ namespace EnemiesSystem
             _animator.runtimeAnimatorController = _enemyDataScriptableObject.animator;
         
             //Set Sprite Data
-            spriteTransform.position = _enemyDataScriptableObject.spritePosition;
+            spriteTransform.localPosition = _enemyDataScriptableObject.spritePosition;
             spriteTransform.localScale = _enemyDataScriptableObject.spriteScale;
 
-            footTransform.position = _enemyDataScriptableObject.footPosition;
+            footTransform.localPosition = _enemyDataScriptableObject.footPosition;
             footTransform.localScale = _enemyDataScriptableObject.footScale;
         
-            shadowTransform.position = _enemyDataScriptableObject.shadowPosition;
+            shadowTransform.localPosition = _enemyDataScriptableObject.shadowPosition;
             shadowTransform.localScale = _enemyDataScriptableObject.shadowScale;
         
             //Set Collider Data

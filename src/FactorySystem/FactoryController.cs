@@ -693,7 +693,7 @@ namespace FactorySystem {
         }
 
         private void ClearBullet() {
-            for (int i = 0; i < _bulletInstantiated.Count; i++) {
+            for (int i = _bulletInstantiated.Count - 1; i >= 0; i--) {
                 _bulletInstantiated[i].Release();
             }
 

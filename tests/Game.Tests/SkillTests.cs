@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using BulletSystem;
 using CombatSystem;
-using MagicSystem;
 using FactorySystem;
+using MagicSystem;
 using MenuSystem;
 using PlayerSystem;
 using QFSW.MOP2;
@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Every skill, owned in a run, hits an enemy in its range.</summary>
+    /// <summary>Every skill, once owned in a run, hits an enemy in its range.</summary>
     public class SkillTests
     {
         public static IEnumerable<object[]> Skills => Enum.GetValues(typeof(SkillTypeEnum)).Cast<object>().Select(s => new[] { s });
@@ -32,9 +32,10 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Into a run whose starting weapon is the given one (any, when -1), reusing the last case's run while its world
-        /// lasts: enemies stop coming and are cleared, every skill is reset and unowned (but the weapon asked for), the
-        /// player is healed back to level 1, and stray shots are left time to fly off.
+        /// Into a run with the given starting weapon (any, when -1; its pools come with the run), reusing the last
+        /// run while its world lasts. The run is kept quiet: no enemies come, the kills' gems never fill a level (a
+        /// level-up pick would pause it), the player faces up. Each case starts with no enemy, no skill owned, no shot
+        /// left in the field and full health.
         /// </summary>
         private static void IntoRun(int weapon)
         {
@@ -49,18 +50,15 @@ namespace Game.Tests
                 World.Save(c => { for (int i = 0; i < 5; i++) FBPP.SetInt(Globals.UnlockedWeaponSaveString + i, 1); });
                 Assert.True(World.RunUntilMenu(UIType.MainMenu));
                 Host.Run(1);
-                Key(KeyCode.Return);
-                Key(KeyCode.Z);
-                Key(KeyCode.Z);
-                for (int i = 0; i < s_Weapon; i++) Key(KeyCode.RightArrow);
-                Key(KeyCode.Z);
-                Key(KeyCode.Z);
+                foreach (KeyCode key in new[] { KeyCode.Return, KeyCode.Z, KeyCode.Z }.Concat(Enumerable.Repeat(KeyCode.RightArrow, s_Weapon))
+                             .Concat(new[] { KeyCode.Z, KeyCode.Z }))
+                    Key(key);
                 Assert.True(World.RunUntilMenu(UIType.GameplayHUD, 20));
                 s_Run = FactoryController.instance;
                 s_Run.ToggleIsNotSpawnEnemy();
                 PlayerDataManager.Instance.AddEXP(-1000f);
                 Host.Hold(KeyCode.UpArrow);
-                Host.Step();
+                Host.Run(0.1f);
                 Host.Release(KeyCode.UpArrow);
             }
             s_Run.ClearEnemy();
@@ -73,15 +71,21 @@ namespace Game.Tests
             Player.GetComponent<PlayerStatusController>().HealthRestore(1000f);
         }
 
-        /// <summary>Owns the skill the way a level-up pick or the debug panel does.</summary>
-        private static void Own(SkillTypeEnum skill, SkillLevelEnum level = SkillLevelEnum.Beginner)
+        /// <summary>Owns the skill the way the debug panel's skill level does (a level-up pick takes the same path).</summary>
+        private static void Own(SkillTypeEnum skill)
         {
-            ConstantData.OwnSkillLevels[(int)skill] = level;
+            ConstantData.OwnSkillLevels[(int)skill] = SkillLevelEnum.Beginner;
             PlayerDataManager.Instance.UpdateSkillStat(skill);
         }
 
-        /// <summary>A rat two steps in front of the player (who faces up); it comes to touch.</summary>
-        private static GameObject Rat() => s_Run.InstantiateRefEnemy("Rat", (Vector2)Player.transform.position + Vector2.up * 2f);
+        /// <summary>A rat (10 HP) two steps away, up unless told; it comes to touch the player.</summary>
+        private static GameObject Rat(Vector2? side = null) =>
+            s_Run.InstantiateRefEnemy("Rat", (Vector2)Player.transform.position + (side ?? Vector2.up) * 2f);
+
+        private static Func<bool> Killed(GameObject rat) => () => !rat.activeInHierarchy || !rat.GetComponent<IActor>().CanTakeDamage();
+
+        /// <summary>The first cast comes Globals.DelaySkillWorking after owning, then one every cooldown (1 s).</summary>
+        private static bool WithinCooldown(Func<bool> hit) => Host.RunUntil(hit, Globals.DelaySkillWorking + 1f + 1.5f);
 
         [Theory]
         [MemberData(nameof(Skills))]
@@ -90,12 +94,26 @@ namespace Game.Tests
             IntoRun(skill <= SkillTypeEnum.Knife ? (int)skill : -1);
             Own(skill);
             GameObject rat = Rat();
+            int errors = Host.Exceptions.Count;
             float health = PlayerDataManager.Instance.GetCurrentHealth();
-            // The mana shield only takes the rat's hit; Alchemist turns the rat into a meal; every other skill kills it (10 HP).
+            // The mana shield takes the rat's hit; Alchemist turns the rat into a meal; every other skill kills it.
             Func<bool> hit = skill == SkillTypeEnum.ManaShield
-                ? () => !Host.FindActive("ManaShield").Any(g => g.GetComponent<DamageEffectController>() != null) && PlayerDataManager.Instance.GetCurrentHealth() == health
-                : () => !rat.activeInHierarchy || !rat.GetComponent<IActor>().CanTakeDamage();
-            Assert.True(Host.RunUntil(hit, Globals.DelaySkillWorking + 1f + 1.5f), skill + " did not hit " + string.Join(" | ", Host.Exceptions.Select(e => e.GetType().Name + ": " + e.Message + e.StackTrace.Split((char)10).FirstOrDefault()).Distinct().Take(5)) + " menu " + World.Menu + " pos " + rat.transform.position + " p " + Player.transform.position + " " + rat.activeInHierarchy);
+                ? () => !Host.FindActive("ManaShield").Any(g => g.GetComponent<DamageEffectController>()) && PlayerDataManager.Instance.GetCurrentHealth() == health
+                : Killed(rat);
+            Assert.True(WithinCooldown(hit), skill + " did not hit");
+            Assert.Equal(errors, Host.Exceptions.Count);
+        }
+
+        [Fact]
+        public void AnAimedShotFindsAPooledEnemyWhereverItDiedBefore()
+        {
+            IntoRun(-1);
+            Own(SkillTypeEnum.FireBall);
+            GameObject rat = Rat();
+            Assert.True(WithinCooldown(Killed(rat)));
+            GameObject again = Rat(Vector2.right);
+            Assert.Same(rat, again);
+            Assert.True(WithinCooldown(Killed(again)));
         }
     }
 }
