@@ -30,9 +30,6 @@ namespace Player
     /// </summary>
     internal static partial class GameAssets
     {
-        /// <summary>The bosses' prefabs, in BossEntityEnum order.</summary>
-        public static GameObject[] Bosses;
-
         static partial void BossAssets()
         {
             GameObject indicator = Indicator("BossIndicator"), area = Effect("BossArea", 0.3f, 1.5f, EntityType.Player);
@@ -42,11 +39,12 @@ namespace Player
             GameObject queenBullet = Prefab("QueenBullet", go => { Make.Add<TheQueenBullet>(go, ("speed", 5f)); Trigger(go, 0.3f); }, Globals.BulletTag);
             GameObject guardian = Prefab("QueenGuardian", go => Make.Add<GuardianController>(go, ("attackPrefab", queenBullet)));
             GameObject egg = Prefab("QueenEgg", go => Make.Add<TheQueenBombSpawnManager>(go));
+            // A tentacle's end lasts 1 s: its blast comes at 83% of it, before the tentacle goes back to the pool.
             GameObject tentacle = Prefab("Tentacle", go =>
             {
                 GameObject trigger = Make.Child<ChildColliderController>(go, "TriggerArea").gameObject;
-                Trigger(trigger, 0.5f);
-                Make.Add<DamageEffectController>(go, ("targetEntity", EntityType.Player));
+                Trigger(trigger, 1f);
+                Make.Add<DamageEffectController>(go, ("targetEntity", EntityType.Player), ("endDuration", 1f));
                 Make.Add<MassOfMadnessTentacleManager>(go, ("triggerAreaGameObject", trigger));
             }, null, false);
             GameObject doll = Prefab("PuppeteerDoll", go =>
@@ -81,7 +79,7 @@ namespace Player
                 }));
             });
 
-            Bosses = new[]
+            var bosses = new[]
             {
                 Boss(BossEntityEnum.RevengerBoss, go =>
                 {
@@ -146,7 +144,7 @@ namespace Player
                 })
             };
 
-            var pools = Pools(Bosses.Concat(new[] { indicator, area, lichShot, bat, queenBullet, guardian, egg, tentacle, doll, beam, beamLine, arena }).ToArray());
+            var pools = Pools(bosses.Concat(new[] { indicator, area, lichShot, bat, queenBullet, guardian, egg, tentacle, doll, beam, beamLine, arena }).ToArray());
             for (int stage = 0; stage < ConstantData.FinishedStage.Length; stage++)
                 foreach (ObjectPool pool in pools) Host.RegisterLabel(StageLabel(stage), pool);
         }
