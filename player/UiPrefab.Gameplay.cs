@@ -46,6 +46,9 @@ namespace Player
                     Make.Add<TutorialObjectController>(line);
                     return line;
                 }))));
+            var hud = (GameplayHUDController)Get(ui, "gameplayHUDController");
+            ((Text)Get(hud, "warningSign")).transform.SetParent(((GameObject)Get(hud, "warningSignRoot")).transform, false);
+            ((Image)Get(hud, "bossHealthBarImage")).transform.SetParent(((GameObject)Get(hud, "bossHealthBarRootObject")).transform, false);
 
             var itemSelection = Menu<ItemSelectionController>(canvas, "ItemSelection", typeof(ItemSelectionInputHandler));
             var skillDetail = (GameObject)Get(itemSelection, "skillDetailPanel");
