@@ -88,8 +88,6 @@ namespace UnityEngine
         internal bool m_OnEnableCalled;
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -126,11 +124,6 @@ namespace UnityEngine
                 if (c.m_MethodName == methodName) Coroutines.Stop(c);
         }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in m_Coroutines.ToArray()) Coroutines.Stop(c);
-        }
-
         public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1f);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
@@ -143,6 +136,5 @@ namespace UnityEngine
 
         public bool IsInvoking(string methodName) => Host.IsInvoking(this, methodName);
 
-        public static void print(object message) => Debug.Log(message);
     }
 }

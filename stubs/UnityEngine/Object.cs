@@ -25,8 +25,6 @@ namespace UnityEngine
             }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => m_InstanceId;
 
         public override int GetHashCode() => m_InstanceId;
@@ -123,7 +121,4 @@ namespace UnityEngine
             return result.ToArray();
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

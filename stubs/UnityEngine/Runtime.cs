@@ -17,10 +17,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static float smoothDeltaTime => deltaTime;
         public static int frameCount { get; internal set; }
         public static bool inFixedTimeStep { get; internal set; }
 
@@ -42,9 +39,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_PendingDown = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_PendingUp = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_PressOnce = new HashSet<KeyCode>();
-
-        public static Vector3 mousePosition { get; set; }
-        public static bool mousePresent => false;
 
         internal static void Press(KeyCode[] keys)
         {
@@ -90,15 +84,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKeyDown(k);
 
-        public static bool anyKey => s_Held.Count > 0;
-
         public static bool anyKeyDown => s_Down.Count > 0;
-
-        public static bool GetMouseButtonDown(int button) => s_Down.Contains(KeyCode.Mouse0 + button);
-
-        public static bool GetMouseButton(int button) => s_Held.Contains(KeyCode.Mouse0 + button);
-
-        public static bool GetMouseButtonUp(int button) => s_Up.Contains(KeyCode.Mouse0 + button);
 
         /// <summary>
         /// "Horizontal" from the arrows and A/D, "Vertical" from the arrows and W/S; the project's axes (its Input
@@ -120,8 +106,6 @@ namespace UnityEngine
                     return 0f;
             }
         }
-
-        public static float GetAxis(string axisName) => GetAxisRaw(axisName);
 
         public static bool GetButtonDown(string buttonName) => false;
 
@@ -156,8 +140,6 @@ namespace UnityEngine
         Joystick2Button0 = 370, Joystick2Button1, Joystick2Button2, Joystick2Button3, Joystick2Button4, Joystick2Button5, Joystick2Button6, Joystick2Button7, Joystick2Button8, Joystick2Button9, Joystick2Button10, Joystick2Button11, Joystick2Button12, Joystick2Button13, Joystick2Button14, Joystick2Button15, Joystick2Button16, Joystick2Button17, Joystick2Button18, Joystick2Button19
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-
     /// <summary>Logging to standard output.</summary>
     public static class Debug
     {
@@ -184,19 +166,13 @@ namespace UnityEngine
 
         public static void Log(object message, Object context) => Write("", message);
 
-        public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
-
         public static void LogWarning(object message) => Write("Warning: ", message);
 
         public static void LogWarning(object message, Object context) => Write("Warning: ", message);
 
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", string.Format(format, args));
-
         public static void LogError(object message) => Write("Error: ", message);
 
         public static void LogError(object message, Object context) => Write("Error: ", message);
-
-        public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", string.Format(format, args));
 
         public static void LogException(Exception exception) => Write("Exception: ", exception);
 
@@ -212,13 +188,6 @@ namespace UnityEngine
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-
-        public static void Break() { }
     }
 
     public enum RuntimePlatform
@@ -233,15 +202,9 @@ namespace UnityEngine
     {
         /// <summary>The product name; the host sets it (the start uses a neutral one).</summary>
         public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "Company";
         public static string version { get; set; } = "1.0";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isFocused => true;
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         private static string Folder => Environment.GetEnvironmentVariable("GAME_DATA_FOLDER") is string f && f.Length > 0
             ? f
@@ -252,16 +215,12 @@ namespace UnityEngine
 
         public static string persistentDataPath => Path.Combine(Folder, "persistent").Replace('\\', '/');
 
-        public static string streamingAssetsPath => dataPath + "/StreamingAssets";
-
         public static void Quit() => Host.Quit();
 
         public static void Quit(int exitCode) => Host.Quit();
 
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }
-
-    public enum SystemLanguage { English = 10, Unknown = 43 }
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
 
@@ -288,7 +247,6 @@ namespace UnityEngine
         }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new[] { currentResolution };
-        public static float dpi => 96f;
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
@@ -305,19 +263,8 @@ namespace UnityEngine
     public class Display
     {
         public static Display main { get; } = new Display();
-        public static Display[] displays => new[] { main };
         public int systemWidth => 1920;
         public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
-    }
-
-    public enum CursorLockMode { None, Locked, Confined }
-
-    public static class Cursor
-    {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
     }
 
     /// <summary>Preferences kept in memory for the life of the program.</summary>
@@ -331,12 +278,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) => s_Values[key] = value;
         public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue) => s_Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static void SetString(string key, string value) => s_Values[key] = value;
-        public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => s_Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => s_Values.ContainsKey(key);
-        public static void DeleteKey(string key) => s_Values.Remove(key);
-        public static void DeleteAll() => s_Values.Clear();
         public static void Save() { }
     }
 }
@@ -376,16 +317,5 @@ namespace UnityEngine
             return true;
         }
 
-        public static string ToHtmlStringRGB(Color color)
-        {
-            Color32 c = color;
-            return c.r.ToString("X2") + c.g.ToString("X2") + c.b.ToString("X2");
-        }
-
-        public static string ToHtmlStringRGBA(Color color)
-        {
-            Color32 c = color;
-            return ToHtmlStringRGB(color) + c.a.ToString("X2");
-        }
     }
 }

@@ -69,17 +69,7 @@ namespace UnityEngine.SceneManagement
 
         public int handle => m_Handle;
 
-        public bool isLoaded => m_Handle != 0;
-
         public bool IsValid() => m_Handle != 0;
-
-        public int buildIndex => -1;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            Scene self = this;
-            return Host.SceneObjects().Where(g => g.transform.parent == null && g.scene == self).ToArray();
-        }
 
         public bool Equals(Scene other) => m_Handle == other.m_Handle;
 
@@ -100,14 +90,6 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-
-        public static int sceneCount => 1;
-
-        public static Scene GetActiveScene() => Host.ActiveScene;
-
-        public static void LoadScene(string sceneName) => Host.RequestScene(sceneName, null);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Host.RequestScene(sceneName, null);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 

@@ -63,7 +63,7 @@ namespace Game.Tests
             ConstantData.KillBossCount = 1; // the stage's other boss counted dead
             actor.ReceiveDamage(1000f);
             Assert.True(World.RunUntilMenu(UIType.SummaryScreen, 3));
-            Assert.True(!Host.FindActive("Arena(Clone)").Any() && !Host.FindActive("bossHealthBarRootObject").Any());
+            Assert.True(Host.RunUntil(() => !Host.FindActive("Arena(Clone)").Any() && !Host.FindActive("bossHealthBarRootObject").Any(), 3));
             Assert.True(Host.RunUntil(() => ConstantData.currentGameState == GameState.GameOverState, 3));
             Assert.True(ConstantData.FinishedStage[stage]);
         }

@@ -14,6 +14,7 @@ namespace Game.Tests
             Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
             Environment.SetEnvironmentVariable("GAME_DATA_FOLDER", Folder);
+            UnityEngine.Random.InitState(1);
             Player.Game.Boot(scene);
         }
 
