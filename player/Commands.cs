@@ -29,7 +29,10 @@ namespace Player
                 case "quit":
                     return false;
                 case "wait":
-                    Host.Run(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f);
+                    float seconds = 1f;
+                    if (words.Length > 1 && !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                        return Usage("wait SECONDS");
+                    Host.Run(seconds);
                     return !Host.HasQuit;
                 case "hold":
                     Host.Hold(Key(words[1]));
@@ -44,7 +47,9 @@ namespace Player
                 case "type":
                     return Act(words, 2, go => UIHost.Type(go, string.Join(" ", words.Skip(2))));
                 case "choose":
-                    return Act(words, 3, go => UIHost.Choose(go, int.Parse(words[2])));
+                    int index = 0;
+                    if (words.Length > 2 && !int.TryParse(words[2], out index)) return Usage("choose NAME VALUE");
+                    return Act(words, 3, go => UIHost.Choose(go, index));
                 case "screen":
                     _output.WriteLine("--- screen ---");
                     foreach (string text in UIHost.VisibleTexts())
@@ -79,6 +84,12 @@ namespace Player
             action(target);
             Host.Step();
             return !Host.HasQuit;
+        }
+
+        private bool Usage(string form)
+        {
+            _output.WriteLine("usage: " + form);
+            return true;
         }
 
         private static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);

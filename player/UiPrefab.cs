@@ -34,8 +34,9 @@ namespace Player
             GameObject canvas = Make.Obj("UIController", (Transform)null, true, true);
 
             var ui = Make.Add<UIController>(canvas, ("mainMenuController", MainMenu(canvas)));
-            MenuScreens(canvas, ui);
+            // The run's screens first: the pages and dialogs a pause menu opens draw over them.
             GameplayScreens(canvas, ui);
+            MenuScreens(canvas, ui);
             Host.FillPlaceholders(ui, canvas.transform, 3);
             return canvas;
         }

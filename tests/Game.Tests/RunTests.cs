@@ -361,6 +361,25 @@ namespace Game.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
+        [Fact]
+        public void OptionsOpenedFromThePauseMenuCoverItAndGiveItsInputBack()
+        {
+            StartRun();
+            Key(KeyCode.Escape);
+            Key(KeyCode.DownArrow);
+            Key(KeyCode.Z);
+            Assert.Equal(UIType.Option, World.Menu);
+            Assert.Contains("Return to pause menu", UIHost.VisibleTexts());
+            Assert.DoesNotContain("Resume", UIHost.VisibleTexts());
+            Host.Run(1f);
+            Key(KeyCode.Escape);
+            Assert.Equal(UIType.PauseMenu, World.Menu);
+            Key(KeyCode.UpArrow);
+            Key(KeyCode.Z);
+            Assert.Equal(UIType.GameplayHUD, World.Menu);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

@@ -626,7 +626,7 @@ namespace MenuSystem.OptionMenu
             else
             {
                 UIController.instance.TeardownSpecificMenu(UIType.Option);
-                UIController.instance.SetLockInputDuration();
+                UIController.instance.SetLockInputDuration(0.1f, true);
             }
 
             AudioController.Instance.PlayOneShotSfx(Globals.SfxMenuExit);
