@@ -98,6 +98,10 @@ public class DebugController : MonoBehaviour
         if (InputSystem.InputMapper.Instance.GetButtonDown(Globals.DebugAchievementKey))
         {
             achievementCanvasGameObject.SetActive(!achievementCanvasGameObject.activeSelf);
+            for (int i = 0; i < _achievementTextList.Length; i++)
+            {
+                _achievementTextList[i].text = _achievementEnumList[i] + (ConstantData.UnlockedAchievements[i] ? ": unlocked" : ": locked");
+            }
         }
     }
 

@@ -1,4 +1,5 @@
 using DataManagerSystem;
+using PcPlatformApi;
 using PlayerSystem;
 using SkillSystem;
 using Utilities;
@@ -8,7 +9,7 @@ namespace AchievementSystem
     /// <summary>
     /// Unlocks achievements in ConstantData.UnlockedAchievements from the counters the game keeps,
     /// against the thresholds in Globals. A check only ever sets flags, never clears them, and
-    /// every new unlock rechecks Perfection.
+    /// every new unlock goes on to GOG and rechecks Perfection.
     /// </summary>
     public static class AchievementHelper
     {
@@ -144,7 +145,7 @@ namespace AchievementSystem
                 }
             }
 
-            ConstantData.UnlockedAchievements[(int)AchievementEnum.Perfection] = true;
+            Unlock(AchievementEnum.Perfection);
         }
 
         private static void Unlock(AchievementEnum achievement)
@@ -155,6 +156,7 @@ namespace AchievementSystem
             }
 
             ConstantData.UnlockedAchievements[(int)achievement] = true;
+            GogExtend.Instance.UnlockAchievementGog(achievement);
             CheckUnlockAllAchievement();
         }
     }

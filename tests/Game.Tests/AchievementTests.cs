@@ -4,6 +4,7 @@ using AchievementSystem;
 using PcPlatformApi;
 using SkillSystem;
 using UnityEngine;
+using UnityEngine.UI;
 using Utilities;
 using Xunit;
 using static AchievementSystem.AchievementEnum;
@@ -14,20 +15,32 @@ namespace Game.Tests
     {
         private static bool[] Unlocked => ConstantData.UnlockedAchievements;
 
+        /// <summary>Toggles the achievement panel with its key and returns FirstTimer's line when it is open.</summary>
+        private static string FirstTimerLine()
+        {
+            Host.Press(KeyCode.Backslash);
+            Host.Step();
+            return UIHost.VisibleTexts().FirstOrDefault(t => t.StartsWith(FirstTimer + ":"));
+        }
+
         [Fact]
-        public void FirstDeathUnlocksFirstTimerWhichIsSavedAndReadAfterARestart()
+        public void FirstDeathUnlocksFirstTimerWhichTheGogAndThePanelGetAndIsReadAfterARestart()
         {
             DebugTests.Open();
             Assert.False(Unlocked[(int)FirstTimer]);
+            Assert.Equal("FirstTimer: locked", FirstTimerLine());
+            FirstTimerLine();
             DebugTests.Do("healAndDamageValueInputField", "1000");
             DebugTests.Do("damageButton");
             Assert.True(Host.RunUntil(() => ConstantData.currentGameState == GameState.GameOverState, 10f));
             Assert.True(Unlocked[(int)FirstTimer]);
+            Assert.True(GalaxyManager.Instance.StatsAndAchievements.GetAchievement(((int)FirstTimer + 1).ToString()));
 
             Array.Clear(Unlocked, 0, Unlocked.Length);
             Player.Game.Boot();
             Assert.True(World.RunUntilMenu(MenuSystem.UIType.MainMenu));
             Assert.True(Unlocked[(int)FirstTimer]);
+            Assert.Equal("FirstTimer: unlocked", FirstTimerLine());
         }
 
         [Theory]
@@ -37,6 +50,7 @@ namespace Game.Tests
         [InlineData(50_000, 3)]
         public void KillCountUnlocksEveryTierItReachesAndNeverLocksAgain(int kills, int tiers)
         {
+            World.Boot("Main");
             Array.Clear(Unlocked, 0, Unlocked.Length);
             ConstantData.EnemiesKillCount = kills;
             AchievementHelper.CheckKillCount();
@@ -49,6 +63,7 @@ namespace Game.Tests
         [Fact]
         public void PerfectionComesWithTheLastOtherUnlock()
         {
+            World.Boot("Main");
             Array.Fill(Unlocked, true);
             Unlocked[(int)Perfection] = Unlocked[(int)FirstTimer] = Unlocked[(int)Overflow] = false;
 
@@ -57,6 +72,7 @@ namespace Game.Tests
             ConstantData.CurrentBurstCount = Globals.BurstCountAchievement;
             AchievementHelper.CheckUseBurst();
             Assert.True(Unlocked[(int)Perfection]);
+            Assert.True(GalaxyManager.Instance.StatsAndAchievements.GetAchievement(((int)Perfection + 1).ToString()));
         }
 
         [Theory]
@@ -64,6 +80,7 @@ namespace Game.Tests
         [InlineData(false)]
         public void SkillLearningNeedsEverySkillTried(bool allTried)
         {
+            World.Boot("Main");
             Array.Clear(Unlocked, 0, Unlocked.Length);
             Array.Fill(ConstantData.TrySkillLevels, SkillLevelEnum.Beginner);
             if (!allTried) ConstantData.TrySkillLevels[(int)SkillTypeEnum.LifeSeed] = SkillLevelEnum.NotLearned;
