@@ -30,6 +30,17 @@ namespace Player
             [Tornado] = new AdditionAttribute { pierceCount = -1 }
         };
 
+        /// <summary>
+        /// The skills that combine others, each offered once every skill it requires is at Ultimate: two tier-2 skills
+        /// made of two tier-1 magic skills, and one tier-3 skill that requires a tier-2 one. Every other skill is tier 1.
+        /// </summary>
+        private static readonly Dictionary<SkillTypeEnum, SkillTypeEnum[]> SkillRequirements = new Dictionary<SkillTypeEnum, SkillTypeEnum[]>
+        {
+            [Tornado] = new[] { WindCutter, GroundShake },
+            [Flamethrower] = new[] { FireBall, WindCutter },
+            [Storm] = new[] { Tornado, ThunderStrike }
+        };
+
         /// <summary>Every skill's details, and every magic skill controller's prefabs and values from GameAssets.SkillFields.</summary>
         static partial void SkillData()
         {
@@ -42,9 +53,9 @@ namespace Player
         }
 
         /// <summary>
-        /// A skill with no prerequisite and one attribute entry per level (Beginner..Ultimate_B): each level needs the one
-        /// before it (both ultimates need the ultimate path) and adds 5 damage. One shot or area a cast, but BurningBullet's
-        /// rounds go out in all 8 of its directions.
+        /// A skill with its SkillRequirements (or none) and one attribute entry per level (Beginner..Ultimate_B): each
+        /// level needs the one before it (both ultimates need the ultimate path) and adds 5 damage. One shot or area a
+        /// cast, but BurningBullet's rounds go out in all 8 of its directions.
         /// </summary>
         private static SkillDetailSciptableObject Skill(SkillTypeEnum skill)
         {
@@ -63,7 +74,8 @@ namespace Player
                 AdditionAttribute = SkillAdditions.TryGetValue(skill, out var addition) ? addition : default
             }).ToArray();
             return Make.Data<SkillDetailSciptableObject>(skill.ToString(), ("SkillTypeEnum", skill),
-                ("SkillUnlockRequireList", new SkillTypeEnum[0]), ("SkillAttributeList", levels), ("itemIcon", new Sprite { name = skill + "Icon" }), ("itemCost", 10), ("buildingUnlockRequirement", 1));
+                ("SkillUnlockRequireList", SkillRequirements.TryGetValue(skill, out var require) ? require : new SkillTypeEnum[0]),
+                ("SkillAttributeList", levels), ("itemIcon", new Sprite { name = skill + "Icon" }), ("itemCost", 10), ("buildingUnlockRequirement", 1));
         }
     }
 }

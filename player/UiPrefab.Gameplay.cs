@@ -54,10 +54,14 @@ namespace Player
             var skillDetail = (GameObject)Get(itemSelection, "skillDetailPanel");
             Make.Add<CanvasGroup>(skillDetail);
             Make.Add<ItemSelectionController>(itemSelection.gameObject,
-                ("itemSelectionButtons", Enumerable.Range(1, 3).Select(i =>
-                    Button<ItemSelectionButton>((GameObject)Get(itemSelection, "itemListPanel"), "Choice" + i, "Choice " + i)).ToArray()),
+                ("itemSelectionButtons", Enumerable.Range(1, 3).Select(i => Card((GameObject)Get(itemSelection, "itemListPanel"), i)).ToArray()),
                 ("rerollButton", Button<CustomizableButton>(Root(itemSelection), "RerollButton", "Reroll")),
-                ("syncDetailControllers", new ItemSelectionSyncDetailController[0]),
+                ("syncDetailControllers", Enumerable.Range(1, 2).Select(i =>
+                {
+                    var sync = Make.Add<ItemSelectionSyncDetailController>(Make.Obj("SyncDetail" + i, (GameObject)Get(itemSelection, "syncDetailRoot"), true, true));
+                    Host.FillPlaceholders(sync, sync.transform);
+                    return sync;
+                }).ToArray()),
                 ("pathControllers", Enumerable.Range(1, 2).Select(i =>
                 {
                     var path = Button<ItemSelectionPathController>(skillDetail, "Path" + i, "Path " + i);
@@ -85,6 +89,15 @@ namespace Player
             var summary = Menu<SummaryScreenController>(canvas, "SummaryScreen");
             Make.Set(summary, "continueButton", Button<SummaryScreenButton>(Root(summary), "ContinueButton", "Continue"));
             Make.Set(ui, "summaryScreenController", summary);
+        }
+
+        /// <summary>A level-up card: its combination icons (made from syncIconPrefab) and its tier-3 glow are images.</summary>
+        private static ItemSelectionButton Card(GameObject panel, int number)
+        {
+            var card = Button<ItemSelectionButton>(panel, "Choice" + number, "Choice " + number);
+            Make.Add<Image>((GameObject)Get(card, "syncIconPrefab"));
+            Make.Add<Image>((GameObject)Get(card, "glow"));
+            return card;
         }
 
         private static GameObject Root(MonoBehaviour menu) => (GameObject)Get(menu, "rootObject");

@@ -38,6 +38,7 @@ namespace Game.Tests
             }
             Host.Press(KeyCode.Z);
             Assert.True(World.RunUntilMenu(UIType.GameplayHUD, 20));
+            PlayerSystem.PlayerDataManager.Instance.AddEXP(-100000f); // no level-up: only the starting weapon fights the boss
         }
 
         [Theory]

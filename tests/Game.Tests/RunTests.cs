@@ -162,6 +162,7 @@ namespace Game.Tests
         public void StandingOutsideTheBossArenaHurts()
         {
             StartRun();
+            Data.AddEXP(-100000f); // no level-up pick pauses the run while the boss comes
             ConstantData.IsPlayerInvincible = true;
             FactoryController.instance.SetTimer(239);
             Assert.True(Play(15, () => ConstantData.IsBossAlive));
@@ -169,7 +170,7 @@ namespace Game.Tests
             Play(2);
             Assert.Equal(health, Data.GetCurrentHealth());
             Host.Hold(KeyCode.RightArrow);
-            Play(6);
+            Play(9);
             Host.Release(KeyCode.RightArrow);
             Assert.True(Data.GetCurrentHealth() <= health - 15f, "outside for 3 s: 5, then 10, then 15 damage");
             Assert.InRange(Player.transform.position.x - CameraSystem.BoundHelper.GetArenaPosition().x, 8f, 10.1f);
@@ -202,6 +203,27 @@ namespace Game.Tests
             Assert.Equal(owned + 1, ConstantData.OwnBonusLevels.Sum() + ConstantData.OwnSkillLevels.Sum(l => (int)l));
             Assert.Equal(UIType.GameplayHUD, World.Menu);
             Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void ACombinedSkillJoinsTheLevelUpPickOnlyOnceEachSkillItNeedsIsAtUltimate()
+        {
+            StartRun();
+            var manager = ItemDataManager.Instance;
+            bool Offered(SkillTypeEnum skill) => Enumerable.Range(0, manager.GetUnownSkillPoolCount())
+                .Any(i => manager.GetSkillDetailFromPool(manager.CompareSkillIndex(false, i)).SkillTypeEnum == skill);
+            ConstantData.OwnSkillLevels[(int)SkillTypeEnum.WindCutter] = SkillLevelEnum.Ultimate_A;
+            ConstantData.OwnSkillLevels[(int)SkillTypeEnum.GroundShake] = SkillLevelEnum.Legendary;
+            Assert.True(Host.RunUntil(() => World.Menu == UIType.ItemSelection, 15));
+            Assert.False(Offered(SkillTypeEnum.Tornado));
+            Assert.True(Offered(SkillTypeEnum.FireBall));
+
+            Host.Run(0.5f);
+            Key(KeyCode.Z);
+            ConstantData.OwnSkillLevels[(int)SkillTypeEnum.GroundShake] = SkillLevelEnum.Ultimate_B;
+            Assert.True(Play(60, () => World.Menu == UIType.ItemSelection));
+            Assert.True(Offered(SkillTypeEnum.Tornado));
+            Assert.False(Offered(SkillTypeEnum.Flamethrower));
         }
 
         [Fact]
