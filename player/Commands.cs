@@ -48,7 +48,8 @@ namespace Player
                     return Act(words, 2, go => UIHost.Type(go, string.Join(" ", words.Skip(2))));
                 case "choose":
                     int index = 0;
-                    if (words.Length > 2 && !int.TryParse(words[2], out index)) return Usage("choose NAME VALUE");
+                    if (words.Length > 2 && !int.TryParse(words[2], out index))
+                        return Usage("choose NAME VALUE");
                     return Act(words, 3, go => UIHost.Choose(go, index));
                 case "screen":
                     _output.WriteLine("--- screen ---");
@@ -72,8 +73,7 @@ namespace Player
         {
             if (words.Length < minWords)
             {
-                _output.WriteLine("usage: " + words[0] + " NAME" + (minWords > 2 ? " VALUE" : ""));
-                return true;
+                return Usage(words[0] + " NAME" + (minWords > 2 ? " VALUE" : ""));
             }
             GameObject target = Host.FindActive(words[1]).FirstOrDefault();
             if (target == null)

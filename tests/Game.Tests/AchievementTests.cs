@@ -29,7 +29,7 @@ namespace Game.Tests
             DebugTests.Open();
             Assert.False(Unlocked[(int)FirstTimer]);
             Assert.Equal("FirstTimer: locked", FirstTimerLine());
-            FirstTimerLine();
+            FirstTimerLine(); // closes the panel again
             DebugTests.Do("healAndDamageValueInputField", "1000");
             DebugTests.Do("damageButton");
             Assert.True(Host.RunUntil(() => ConstantData.currentGameState == GameState.GameOverState, 10f));
