@@ -693,7 +693,8 @@ namespace FactorySystem {
         }
 
         private void ClearBullet() {
-            for (int i = _bulletInstantiated.Count - 1; i >= 0; i--) {
+            // One release may take several entries off the list, so the index stays within its count.
+            for (int i = _bulletInstantiated.Count - 1; i >= 0; i = Mathf.Min(i, _bulletInstantiated.Count) - 1) {
                 _bulletInstantiated[i].Release();
             }
 

@@ -4,6 +4,7 @@ using CombatSystem;
 using FactorySystem;
 using ItemSystem;
 using MenuSystem;
+using SkillSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Utilities;
@@ -61,6 +62,13 @@ namespace Game.Tests
             var actor = bossObject.GetComponent<IActor>();
             actor.ReceiveDamage(150f);
             Assert.InRange(Host.FindActive("bossHealthBarImage").Single().GetComponent<Image>().fillAmount, 0.01f, 0.5f);
+            if (boss == BossEntityEnum.TheQueenBoss) // the last boss dies with a Lightning Field out, applied as the debug panel does
+            {
+                ConstantData.OwnSkillLevels[(int)SkillTypeEnum.LightningField] = SkillLevelEnum.Beginner;
+                PlayerSystem.PlayerDataManager.Instance.UpdateSkillStat(SkillTypeEnum.LightningField);
+                Assert.True(Host.RunUntil(() => Host.FindActive("LightningField").Any(g => g.GetComponent<BulletSystem.PlayerBulletController>() != null), 3));
+                Host.Run(0.5f); // the next field, cast after the killing blow, is still out when she dies
+            }
             ConstantData.KillBossCount = 1; // the stage's other boss counted dead
             actor.ReceiveDamage(1000f);
             Assert.True(World.RunUntilMenu(UIType.SummaryScreen, 3));
