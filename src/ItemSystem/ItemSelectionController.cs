@@ -47,6 +47,7 @@ namespace ItemSystem
         /// The card to go back to when leaving the reroll button sideways.
         /// </summary>
         private int _lastCardIndex;
+        private int _teardownLeanTweenId;
 
         private void Awake()
         {
@@ -98,6 +99,7 @@ namespace ItemSystem
         /// </summary>
         public void ShowDisplay(bool isPlayStartAnimation)
         {
+            LeanTweenHelper.CheckAndCancelLeanTween(_teardownLeanTweenId);
             UIController.instance.SetIsLockInput(true);
             AudioController.Instance.PlayOneShotSfx(Globals.SfxMenuSelect);
 
@@ -574,18 +576,18 @@ namespace ItemSystem
         /// <summary>
         /// Restores time scale and releases any held axis so the menu input does not leak into
         /// gameplay; the root is hidden and input unlocked after 0.1 s of unscaled time, which also
-        /// lets the next queued pick open.
+        /// lets the next queued pick open. A pick shown again within that time cancels it.
         /// </summary>
         public void TeardownDisplay()
         {
             UIController.instance.SetIsLockInput(true);
             InputSystem.InputMapper.Instance.ForceAxisUp();
             Time.timeScale = 1;
-            LeanTween.delayedCall(0.1f, () =>
+            _teardownLeanTweenId = LeanTween.delayedCall(0.1f, () =>
             {
                 rootObject.SetActive(false);
                 UIController.instance.OnMenuClosed();
-            }).setIgnoreTimeScale(true);
+            }).setIgnoreTimeScale(true).id;
         }
     }
 }

@@ -206,6 +206,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelUpRightAfterAPickClosesShowsItsCardsUntilOneIsTaken()
+        {
+            StartRun();
+            Assert.True(Host.RunUntil(() => World.Menu == UIType.ItemSelection, 15));
+            Host.Run(0.5f);
+            Host.Press(KeyCode.Z);
+            Assert.True(Host.RunUntil(() => World.Menu == UIType.GameplayHUD, 1));
+            Data.AddEXP(-100000f); // only the level-up below comes
+            Player.GetComponent<PlayerStatusController>().OnLevelUp();
+            Host.Run(1f);
+            Assert.Equal(UIType.ItemSelection, World.Menu);
+            Assert.True(Host.FindActive("RerollButton").Any()); // the screen's root is shown
+            Assert.Equal(0f, Time.timeScale);
+            Key(KeyCode.Z);
+            Assert.Equal(UIType.GameplayHUD, World.Menu);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
         public void ACombinedSkillJoinsTheLevelUpPickOnlyOnceEachSkillItNeedsIsAtUltimate()
         {
             StartRun();
