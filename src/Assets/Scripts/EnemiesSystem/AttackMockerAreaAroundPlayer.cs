@@ -88,7 +88,7 @@ namespace Assets.Scripts.EnemiesSystem
 
         IEnumerator StartAttackingSequence()
         {
-            // Every round and bullet spawns within one frame, because the loop never yields.
+            // Each round's bullets spawn within one frame, and the loop yields between rounds.
             for (int i = 0; i < roundCount; i++)
             {
                 var lastPlayerPosition = (Vector2)CombatHelper.GetPlayerPositionVector2();
@@ -114,6 +114,8 @@ namespace Assets.Scripts.EnemiesSystem
 
                 // Clearing the list here means spacing is checked only within a single round.
                 ResetRefList();
+
+                yield return null;
             }
             
             OnFinishAttack();
