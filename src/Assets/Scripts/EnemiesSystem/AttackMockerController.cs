@@ -38,6 +38,10 @@ namespace Assets.Scripts.EnemiesSystem
             // Behaviours are gathered from children on every enable. attackBehaviorIndex values
             // index into this list, so they depend on the child order.
             _attackBehaviorList = GetComponentsInChildren<IAttackBehavior>().ToList();
+            foreach (var attackBehavior in _attackBehaviorList)
+            {
+                ((dynamic)attackBehavior).Setup(this);
+            }
             _currentStat = new EnemyStatStruct(baseStat);
             _currentAttackIndex = 0;
         }
