@@ -144,9 +144,8 @@ namespace Assets.Scripts.EnemiesSystem
             }
             
 
-            // Ends by calling StopExecute and not OnFinishAttack, so the controller is never asked
-            // for the next attack.
-            StopExecute();
+            // Ends by calling OnFinishAttack, so the controller is asked for the next attack.
+            OnFinishAttack();
             yield break;
             
         }
