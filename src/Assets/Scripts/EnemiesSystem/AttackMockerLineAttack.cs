@@ -80,8 +80,9 @@ namespace Assets.Scripts.EnemiesSystem
             }
             
             
-            // OnFinishAttack calls StopExecute, which releases every zone in the same frame they
-            // were placed.
+            // Wait for a physics step so the placed zones can register hits before
+            // OnFinishAttack calls StopExecute, which releases every zone.
+            yield return new WaitForFixedUpdate();
             OnFinishAttack();
             yield return null;
         }
