@@ -79,6 +79,7 @@ namespace AudioSystem
                 if (_lastInterval == 15 && !_isCountInterval)
                 {
                     SetCountInterval(true);
+                    return;
                 }
             }
 

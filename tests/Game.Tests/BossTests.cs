@@ -64,6 +64,7 @@ namespace Game.Tests
             Assert.InRange(Host.FindActive("bossHealthBarImage").Single().GetComponent<Image>().fillAmount, 0.01f, 0.5f);
             if (boss == BossEntityEnum.TheQueenBoss) // the last boss dies with a Lightning Field out, applied as the debug panel does
             {
+                ConstantData.player.GetComponent<PlayerSystem.PlayerStatusController>().HealthRestore(PlayerSystem.PlayerDataManager.Instance.GetCurrentMaxHealth()); // healed as the debug panel heals, so the player lives until the first field is cast
                 ConstantData.OwnSkillLevels[(int)SkillTypeEnum.LightningField] = SkillLevelEnum.Beginner;
                 PlayerSystem.PlayerDataManager.Instance.UpdateSkillStat(SkillTypeEnum.LightningField);
                 Assert.True(Host.RunUntil(() => Host.FindActive("LightningField").Any(g => g.GetComponent<BulletSystem.PlayerBulletController>() != null), 3));
