@@ -474,7 +474,7 @@ namespace AudioSystem
             newLoopSfx.outputAudioMixerGroup = _sfxPlayer.outputAudioMixerGroup;
             // The loop is parented to the target, so it follows the target while it plays.
             newLoopSfx.transform.SetParent(targetParent.transform);
-            newLoopSfx.transform.position = Vector3.zero;
+            newLoopSfx.transform.localPosition = Vector3.zero;
             newLoopSfx.loop = true;
             newLoopSfx.volume = _sfxPlayer.volume;
             newLoopSfx.mute = _sfxPlayer.mute;
