@@ -31,6 +31,7 @@ namespace BulletSystem
         private float _currentDamage;
         private float _currentSpeed;
         private int _durationLeanTweenId;
+        private float _duration;
         private Vector2 _currentTargetPosition;
         private int _delayRotateLeanTweenId;
         private bool _isRotating = false;
@@ -42,6 +43,7 @@ namespace BulletSystem
         {
             transform.position = startPosition;
             _currentDamage = damage;
+            _duration = duration;
 
             // Plain shots aim once here, while missiles keep their setup rotation and turn toward
             // the stored target in Update only during the rotating window.
@@ -75,8 +77,8 @@ namespace BulletSystem
         }
 
         /// <summary>
-        /// Locking restarts a fixed 3 second lifetime, while unlocking cancels the lifetime and
-        /// leaves no timer to release the bullet.
+        /// Locking restarts a fixed 3 second lifetime, while unlocking restarts the lifetime
+        /// with the duration given at setup.
         /// </summary>
         public void SetLockMovement(bool isLockMovement)
         {
@@ -84,6 +86,11 @@ namespace BulletSystem
             if (!isLockMovement)
             {
                 LeanTweenHelper.CheckAndCancelLeanTween(_durationLeanTweenId);
+                _durationLeanTweenId = LeanTween.delayedCall(_duration, () =>
+                {
+                    FactoryController.instance.RemoveBulletFromList(this);
+                    Release();
+                }).id;
             }
             else
             {
