@@ -49,6 +49,7 @@ namespace BulletSystem
         private GameObject _lastEnemyHit;
         private IBulletOwner _bulletOwner;
         private int _delayRotateLeannTweenId;
+        private int _missileStartDelayLeanTweenId;
         private float _currentDuration;
         private int _bulletMoveLeanTweenId;
         private int _bulletSpeedChangeLeanTweenId;
@@ -145,14 +146,13 @@ namespace BulletSystem
             // is kept for cancelling.
             SetSpeed();
 
-            _delayRotateLeannTweenId = LeanTween.delayedCall(delayBeforeRotate, () =>
+            _missileStartDelayLeanTweenId = LeanTween.delayedCall(delayBeforeRotate, () =>
             {
                 _isRotating = true;
             }).id;
             
-            // This overwrites the start-delay id, so only the stop callback can be cancelled and
-            // the start can still fire later. Example: delay 0.5 and duration 1 give homing from
-            // 0.5 to 1.5.
+            // The start and stop callbacks keep separate ids, so both can be cancelled. Example:
+            // delay 0.5 and duration 1 give homing from 0.5 to 1.5.
             _delayRotateLeannTweenId = LeanTween.delayedCall(rotateDuration + delayBeforeRotate, () =>
             {
                 _isRotating = false;
@@ -332,6 +332,7 @@ namespace BulletSystem
             FactoryController.instance.RemoveBulletFromList(this);
             LeanTweenHelper.CheckAndCancelLeanTween(_durationLeanTweenId);
             LeanTweenHelper.CheckAndCancelLeanTween(_delayRotateLeannTweenId);
+            LeanTweenHelper.CheckAndCancelLeanTween(_missileStartDelayLeanTweenId);
             LeanTweenHelper.CheckAndCancelLeanTween(_bulletMoveLeanTweenId);
             LeanTweenHelper.CheckAndCancelLeanTween(_bulletSpeedChangeLeanTweenId);
             LeanTweenHelper.CheckAndCancelLeanTween(_bulletDelayStopMovingLeanTweenId);
