@@ -32,7 +32,11 @@ namespace CollectSystem
         /// </summary>
         private void OnEnable()
         {
-            _stayDurationLeanTweenId = LeanTween.delayedCall(Globals.HealingStayDuration, Release).id;
+            _stayDurationLeanTweenId = LeanTween.delayedCall(Globals.HealingStayDuration, () =>
+            {
+                ItemDropController.instance.RemoveItemFromList(gameObject);
+                Release();
+            }).id;
         }
 
         public void Setup(MealSize mealSize)
