@@ -30,7 +30,7 @@ namespace CollectSystem
         {
             // The despawn timer restarts on every reuse from the pool and is cancelled in
             // OnDisable, so an early pickup does not leave a stale Release call.
-            _stayDurationLeanTweenId = LeanTween.delayedCall(Globals.ResourceStayDuration, Release).id;
+            _stayDurationLeanTweenId = LeanTween.delayedCall(Globals.ResourceStayDuration, () => { ItemDropController.instance.RemoveItemFromList(gameObject); Release(); }).id;
         }
 
         public void Setup(ResourceTypeEnum resourceType, int resourceAmount)
