@@ -73,7 +73,7 @@ namespace CombatSystem
             var chaseVector = ((Vector2)transform.position - playerPosition).normalized;
             var moveTargetVector = playerPosition + chaseVector;
             
-            if (_navMeshAgent.isStopped) {
+            if (_navMeshAgent != null && _navMeshAgent.isStopped) {
                 _navMeshAgent.isStopped = false;
             }
             
