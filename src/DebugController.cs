@@ -152,6 +152,7 @@ public class DebugController : MonoBehaviour
         {
             enemyListDropDown.options.Add(new Dropdown.OptionData(str));
         }
+        enemyListDropDown.value = 0;
         // Updates the caption, which otherwise keeps the previous list's entry.
         enemyListDropDown.RefreshShownValue();
     }

@@ -62,6 +62,11 @@ namespace Game.Tests
 
             Do("enemyClearButton");
             Assert.Empty(Enemies);
+
+            Choose("enemyListDropDown", Enum.GetNames(typeof(EnemyEntityEnum)).Length - 1);
+            Choose("enemyTypeDropDown", 1); // bosses: fewer entries, the first is chosen
+            Do("enemySpawnButton");
+            Assert.Equal(3, Enemies.Count(e => e.name == BossEntityEnum.RevengerBoss.ToString()));
             Press(KeyCode.BackQuote);
             Assert.Null(Widget("enemySpawnButton"));
         }
