@@ -44,6 +44,7 @@ namespace EXPSystem
             expAnimator.Play(expAttributes[index].ExpClip.name, 0, UnityEngine.Random.Range(0f, 1f));
 
             _expGainAmount = expAttributes[index].ExpAmount;
+            _isModified = false;
         }
 
         public void CollectItem(PlayerStatusController playerStatusController)
