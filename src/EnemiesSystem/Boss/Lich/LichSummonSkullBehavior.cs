@@ -68,9 +68,8 @@ namespace EnemiesSystem.Boss.Lich
         private Vector2 GetPositionAroundLich()
         {
             Vector3 lichPosition = transform.position;
-            // The unit-circle sample is scaled by the lich's position before normalizing; if that
-            // product is zero, normalized gives zero and the skull spawns on the lich.
-            Vector2 randomDirection = ((Vector2)(Random.insideUnitCircle * lichPosition)).normalized;
+            // A random unit-circle sample is normalized to pick a direction around the lich.
+            Vector2 randomDirection = Random.insideUnitCircle.normalized;
             return (Vector2)lichPosition + randomDirection * summonRadius;
         }
 
@@ -92,6 +91,10 @@ namespace EnemiesSystem.Boss.Lich
                 _attackingSequence = null;
             }
             _isAttacking = false;
+            if (_lichAnimationController != null)
+            {
+                _lichAnimationController.SetEnableFlip(true);
+            }
             // Only drops the reference; spawned skulls stay in play.
             _currentSummonSkull = null;
         }
