@@ -72,9 +72,8 @@ namespace EnemiesSystem.Boss.Lich
                 return Vector2.zero;
             }
             Vector2 playerPosition = CombatHelper.GetPlayerPositionVector2();
-            // Scaled by the player's position before normalizing; a zero result places the lich
-            // exactly on the player.
-            Vector2 randomDirection = ((Vector2)(Random.insideUnitCircle * playerPosition)).normalized;
+            // A random direction around the player, normalized to unit length.
+            Vector2 randomDirection = Random.insideUnitCircle.normalized;
             return playerPosition + randomDirection * teleportArriveRadius;
         }
 
