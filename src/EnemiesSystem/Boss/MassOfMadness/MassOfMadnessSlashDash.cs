@@ -120,6 +120,7 @@ namespace EnemiesSystem.Boss.MassOfMadness {
                 yield return new WaitForSeconds(runningTime * (100 - _percentDurationFixPosition) / 100);
                 LeanTweenHelper.CheckAndCancelLeanTween(_attackingLeanTweenId);
                 _isCharging = false;
+                _isEnableFixPosition = true;
                 HandleRemovePlayer();
                 yield return new WaitForSeconds(runningTime * _percentDurationFixPosition / 100f);
 
@@ -148,7 +149,7 @@ namespace EnemiesSystem.Boss.MassOfMadness {
             
             _animationController.PlayAnimation(MassOfMadnessAnimationEnum.Idle);
             yield return new WaitForSeconds(delayAfterSlash);
-            // Obstacle push-out is turned on only after all rounds; StopExecute turns it off
+            // Obstacle push-out is turned on after each dash tween is cut; StopExecute turns it off
             // again.
             _isEnableFixPosition = true;
             _navMeshAgent.enabled = true;
