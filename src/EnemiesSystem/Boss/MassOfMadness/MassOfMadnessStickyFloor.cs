@@ -146,6 +146,11 @@ namespace EnemiesSystem.Boss.MassOfMadness
                 StopExecute();
             }
 
+            if (LeanTween.descr(_delayResetSpeedPlayerLeanTweenId) != null && CombatSystem.CombatHelper.GetIsHavePlayer())
+            {
+                PlayerDataManager.Instance.SetSpeedValue(1f);
+            }
+
             LeanTweenHelper.CheckAndCancelLeanTween(_delayResetSpeedPlayerLeanTweenId);
         }
     }
