@@ -143,7 +143,7 @@ namespace EnemiesSystem.Boss.Puppeteer
                     index = roundIndex % patternListLength;
                 }
 
-                HandleSpawnArea(currentStruct.patternStructList[index], randomIndexList[index]);
+                HandleSpawnArea(currentStruct.patternStructList[randomIndexList[index]], randomIndexList[index]);
                 HandleLinkBase();
                 
                 StartShootBullet();
