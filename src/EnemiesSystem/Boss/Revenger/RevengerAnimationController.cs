@@ -98,7 +98,7 @@ namespace EnemiesSystem.Boss.Revenger
     
             // The length is scaled by the animator speed; an enum with no clip logs an error and
             // returns -1.
-            return _animationClipList[(int)animationEnum].length * animator.speed;
+            return _animationClipList[(int)animationEnum].length / animator.speed;
         }
 
         private void OnDisable()
