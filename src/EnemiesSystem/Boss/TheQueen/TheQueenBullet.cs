@@ -120,9 +120,9 @@ namespace EnemiesSystem.Boss.TheQueen
                 transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0, 0, angle - 90), rotatingSpeed * Time.deltaTime);
             }
 
-            // transform.up is already a world vector, but Translate defaults to Space.Self, so the
-            // bullet's rotation is applied twice.
-            transform.Translate(transform.up * _currentSpeed * Time.deltaTime);
+            // transform.up is already a world vector, so the translation is applied in
+            // Space.World.
+            transform.Translate(transform.up * _currentSpeed * Time.deltaTime, Space.World);
         }
 
         private void OnDisable()
