@@ -281,6 +281,11 @@ namespace EnemiesSystem.Boss.Vampire
 
             _isAttacking = false;
 
+            if (_isCharging)
+            {
+                HandleAfterDash();
+            }
+
             _isCharging = false;
 
             _animationController.SetEnableFlip(true);
