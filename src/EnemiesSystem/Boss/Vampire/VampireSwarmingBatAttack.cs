@@ -151,6 +151,8 @@ namespace EnemiesSystem.Boss.Vampire
                 _attackingSequence = null;
             }
 
+            LeanTweenHelper.CheckAndCancelLeanTween(_spawningLeanTweenId);
+
             //reset
             _animationController.SetEnableFlip(true);
             _isAttacking = false;
