@@ -97,7 +97,6 @@ namespace GameStateSystem
             {
                 Debug.LogError("Release Master");
                 Addressables.Release(_opHandleMasterObjectPool);
-                Addressables.ReleaseInstance(_masterPoolGameObject);
                 _masterPoolGameObject = null;
             }
 
