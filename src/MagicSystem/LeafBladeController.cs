@@ -64,7 +64,7 @@ namespace MagicSystem
 
         public void ExecuteSkill()
         {
-            if (_isOnCooldown)
+            if (_isOnCooldown || _currentCenterGameObject != null)
             {
                 return;
             }
