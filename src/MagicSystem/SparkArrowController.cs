@@ -99,9 +99,9 @@ namespace MagicSystem
                 Transform transform1 = _refStruct.refGameObject.transform;
                 newFireSpear.transform.position = transform1.position;
                 newFireSpear.transform.rotation = transform1.rotation * Quaternion.Euler(new Vector3(0, 0, startAngle + (anglePerProjectile * projectileIndex)));
-                // Moves each arrow outward along its forward axis in world space to start
-                // distanceFromPlayer away.
-                newFireSpear.transform.Translate(newFireSpear.transform.forward * distanceFromPlayer, Space.World);
+                // Moves each arrow outward along its up axis, the way it flies, in world space to
+                // start distanceFromPlayer away.
+                newFireSpear.transform.Translate(newFireSpear.transform.up * distanceFromPlayer, Space.World);
                 // update size
                 newFireSpear.transform.localScale *= _skillAttribute.MainAttribute.Size;
                 
