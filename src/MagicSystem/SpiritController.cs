@@ -118,6 +118,11 @@ namespace MagicSystem
             if (_isOnCooldown) return;
             _isOnCooldown = true;
             StartCooldown();
+            if (_coroutine != null)
+            {
+                StopCoroutine(_coroutine);
+                if (_currentParticle != null) _currentParticle.Release();
+            }
             _coroutine = StartCoroutine(HandleSkill());
         }
 
