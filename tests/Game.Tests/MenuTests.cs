@@ -252,6 +252,10 @@ namespace Game.Tests
 
             Keys(KeyCode.DownArrow);
             Assert.True(Shows("A Chicken"));
+
+            Keys(KeyCode.DownArrow); // a locked entry after it
+            Assert.False(Shows("A Chicken"));
+            Assert.True(Shows("Defeat this enemy to unlock its entry."));
         }
 
         [Fact]

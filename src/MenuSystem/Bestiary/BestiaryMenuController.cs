@@ -180,7 +180,7 @@ namespace MenuSystem.Bestiary
             var borderBottomLocal = GetBorderBottomYLocal(listButtonViewport);
 
             var borderTopRelative = GetBorderTopYRelative(selectedButton.GameObject()) + borderTopLocal;
-            var borderBottomRelative = GetBorderBottomYRelative(selectedButton.GameObject()) - borderBottomLocal;
+            var borderBottomRelative = GetBorderBottomYRelative(selectedButton.GameObject());
 
             var diffTop = borderTopRelative - borderTopLocal;
             
@@ -241,11 +241,16 @@ namespace MenuSystem.Bestiary
             var enemyEnum = enemyDataContainer.dataList[_index].enemyEntityEnum;
             var isEnemyUnlocked = ConstantData.IsUnlockBestiaryEntries[(int)enemyEnum];
             
-            // For a locked entry the previous enemy's display is left as it was. Before any
-            // unlocked entry has been shown, the unlock hint stays visible.
+            // For a locked entry the enemy display is hidden and the unlock hint is shown.
             if (!isEnemyUnlocked)
+            {
+                _enemyAnimationDisplay.gameObject.SetActive(false);
+                enemyDisplayRoot.SetActive(false);
+                unlockText.SetActive(true);
                 return;
+            }
             
+            _enemyAnimationDisplay.gameObject.SetActive(true);
             _enemyAnimationDisplay.runtimeAnimatorController = enemyDataContainer.dataList[_index].enemyAnimatorBestiary;
             var newAnimationPosition = (Vector3)enemyDataContainer.dataList[_index].animationPosition;
             // z = 2 fixes the depth of the display no matter what position the data gives.
