@@ -316,6 +316,15 @@ namespace Game.Tests
 
             Keys(KeyCode.Z);
             Assert.Equal(UIType.Option, World.Menu);
+
+            Keys(KeyCode.Z); // asked again, a double click confirms once
+            GameObject confirm = Host.FindActive("confirmButton").Single();
+            UIHost.Click(confirm);
+            UIHost.Click(confirm);
+            Host.Run(1.2f);
+            Assert.Equal(UIType.OK, World.Menu);
+            Keys(KeyCode.Z);
+            Assert.Equal(UIType.Option, World.Menu);
         }
 
         [Fact]

@@ -56,9 +56,15 @@ namespace MenuSystem.ConfirmDialogSystem
             // Listeners are replaced on each setup, so callbacks from earlier dialogs never fire
             // again.
             confirmButton.onClick.RemoveAllListeners();
-            confirmButton.onClick.AddListener(confirmButtonEvent);
             confirmButton.onClick.AddListener(() =>
             {
+                if (UIController.instance.IsMenuInputLocked(UIType.Confirmation))
+                {
+                    return;
+                }
+                
+                confirmButtonEvent?.Invoke();
+                
                 // Confirm only closes the dialog when the caller asks for it. Cancel always closes
                 // it.
                 if (isRequiredToCloseMenu)
@@ -69,9 +75,15 @@ namespace MenuSystem.ConfirmDialogSystem
             });
             
             cancelButton.onClick.RemoveAllListeners();
-            cancelButton.onClick.AddListener(cancelButtonEvent);
             cancelButton.onClick.AddListener(() =>
             {
+                if (UIController.instance.IsMenuInputLocked(UIType.Confirmation))
+                {
+                    return;
+                }
+                
+                cancelButtonEvent?.Invoke();
+                
                 CloseMenu();    
                 AudioController.Instance.PlayOneShotSfx(Globals.SfxMenuSelect);
             });
