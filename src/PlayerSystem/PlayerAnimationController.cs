@@ -210,6 +210,7 @@ namespace PlayerSystem
         {
             if (_currentCharacterPrefab != null)
             {
+                ResetMaterial();
                 _currentCharacterPrefab.GetComponent<PoolableMonoBehaviour>().Release();
                 _currentCharacterPrefab = null;
                 _playerAnimator = null;
