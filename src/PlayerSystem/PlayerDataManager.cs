@@ -174,13 +174,13 @@ namespace PlayerSystem
             // Index 0 of the bonus list is health. The level stored in OwnBonusLevels picks an
             // entry in the table, so level 0 reads the first entry and levels past the table end
             // throw.
+            var prevMaxHp = _itemBonusStat.health;
             _itemBonusStat.health = _bonusDetailScriptableObjectList[healthAdd].bonusStructList[Utilities.ConstantData.OwnBonusLevels[healthAdd]].bonusValue;
-            // When the health item has just gone up a level, current HP gains the difference
-            // between the new and previous table values. For example, going from 20 to 30 max
-            // health heals 10, so the hero's missing HP stays the same.
+            // Current HP gains the difference between the new table value and the one applied
+            // before, so a refresh with no new level heals nothing. For example, going from 20 to
+            // 30 max health heals 10, so the hero's missing HP stays the same.
             if (Utilities.ConstantData.OwnBonusLevels[healthAdd] > 0)
             {
-                var prevMaxHp = _bonusDetailScriptableObjectList[healthAdd].bonusStructList[Utilities.ConstantData.OwnBonusLevels[healthAdd]-1].bonusValue;
                 var diffMaxHp = _itemBonusStat.health - prevMaxHp;
                 _currentHp += diffMaxHp;
             }

@@ -206,6 +206,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHealthPickHealsItsRaiseOnceAndALaterPickHealsNothing()
+        {
+            StartRun();
+            Assert.True(Host.RunUntil(() => World.Menu == UIType.ItemSelection, 15));
+            var manager = ItemDataManager.Instance;
+            int Card(BonusTypeEnum type) => Enumerable.Range(0, manager.GetBonusPoolCount()).First(i => manager.GetBonusDetail(i).bonusType == type);
+            manager.AddBonusToOwn(Card(BonusTypeEnum.Health));
+            Player.GetComponent<PlayerStatusController>().ReceiveDirectDamage(30f);
+            float hp = Data.GetCurrentHealth();
+            manager.AddBonusToOwn(Card(BonusTypeEnum.MoveSpeed));
+            Assert.Equal(hp, Data.GetCurrentHealth());
+        }
+
+        [Fact]
         public void ALevelUpRightAfterAPickClosesShowsItsCardsUntilOneIsTaken()
         {
             StartRun();
