@@ -229,7 +229,7 @@ namespace PlayerSystem
 
             // The push is toward the start of the bounce, opposite to the knockback direction.
             Vector2 bounceDirection = ((Vector2)_startBouncePosition - (Vector2)transform.position).normalized;
-            transform.position = (Vector2)transform.position - bounceDirection * _moveDistance;
+            transform.position = (Vector2)transform.position + bounceDirection * _moveDistance;
         }
 
         #endregion
