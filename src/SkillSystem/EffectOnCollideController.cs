@@ -83,6 +83,7 @@ namespace SkillSystem
         /// </summary>
         public bool HandleOnHitTarget(GameObject targetGameObject, GameObject bulletGameObject, int damageIndex = 0, bool isRequiredRelease = true)
         {
+            if (_skillAttribute == null) return false;
             var currentDamageActor = targetGameObject.GetComponent<IActor>();
             // Skills that damage over time only register the target here. The actual damage comes
             // from the timer in Update.
@@ -306,6 +307,7 @@ namespace SkillSystem
 
         public void OnTargetLeave(GameObject targetGameObject, GameObject currentBullet)
         {
+            if(_skillAttribute == null) return;
             if(_skillAttribute.AdditionAttribute.spawnObjectDamageFrequency == 0) return;
             
             var currentActor = targetGameObject.GetComponent<IActor>();
