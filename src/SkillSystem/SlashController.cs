@@ -135,8 +135,9 @@ namespace SkillSystem
                 var post2 = angle * -post;
                 // A zero-length tween first turns the slash back by half the angle; the next tween
                 // sweeps the full angle, e.g. 120 runs from -60 to +60 around facing.
-                _skillLeanTweenId = LeanTween.rotateZ(newSkill, newSkill.transform.rotation.eulerAngles.z - post2/2, 0).setEase(leanTweenType).id;
-                _skillLeanTweenId = LeanTween.rotateZ(newSkill, newSkill.transform.rotation.eulerAngles.z + (post2), moveDuration).setEase(leanTweenType).id;
+                var startZ = newSkill.transform.rotation.eulerAngles.z;
+                _skillLeanTweenId = LeanTween.rotateZ(newSkill, startZ - post2/2, 0).setEase(leanTweenType).id;
+                _skillLeanTweenId = LeanTween.rotateZ(newSkill, startZ - post2/2 + (post2), moveDuration).setEase(leanTweenType).id;
                 
                 AudioController.Instance.PlayOneShotSfx(Globals.SfxPlayerFrontSlash, ConstantData.player.transform);
 
