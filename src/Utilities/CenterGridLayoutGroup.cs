@@ -150,7 +150,8 @@ namespace Utilities
             for (var i = 0; i < rectChildrenCount; i++)
             {
                 // The final lastBitCells children use the centered offset of the last line.
-                var offset = i + 1 > rectChildrenCount - lastBitCells ? lastStartOffset : startOffset;
+                var isLastLine = i + 1 > rectChildrenCount - lastBitCells;
+                var offset = isLastLine ? lastStartOffset : startOffset;
                 int positionX;
                 int positionY;
                 if (startAxis == Axis.Horizontal)
@@ -166,9 +167,9 @@ namespace Utilities
 
                 // Mirrors indices for right or bottom start corners.
                 if (cornerX == 1)
-                    positionX = actualCellCountX - 1 - positionX;
+                    positionX = (isLastLine ? lastActualCellCountX : actualCellCountX) - 1 - positionX;
                 if (cornerY == 1)
-                    positionY = actualCellCountY - 1 - positionY;
+                    positionY = (isLastLine ? lastActaulCellCountY : actualCellCountY) - 1 - positionY;
 
                 SetChildAlongAxis(rectChildren[i], 0, offset.x + (cellSize[0] + spacing[0]) * positionX,
                     cellSize[0]);
