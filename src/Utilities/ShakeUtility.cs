@@ -19,7 +19,7 @@ namespace Utilities
         /// </summary>
         public static IEnumerator NormalShake(GameObject target, float xMagnitude, float yMagnitude, float shakeDuration, float fallBackDuration)
         {
-            Vector3 originalPosition = new Vector3(target.transform.position.x, target.transform.position.y, target.transform.position.z);
+            Vector3 originalPosition = new Vector3(target.transform.localPosition.x, target.transform.localPosition.y, target.transform.localPosition.z);
 
             float passedTime = 0;
             while (passedTime < shakeDuration)
@@ -37,6 +37,7 @@ namespace Utilities
             
             // The fade-out runs on the target's first MonoBehaviour and passes it as obj, and
             // ShakeWithFallBack destroys that component when done.
+            target.transform.localPosition = originalPosition;
             target.GetComponent<MonoBehaviour>().StartCoroutine(ShakeWithFallBack(target, xMagnitude, yMagnitude, fallBackDuration, target.GetComponent<MonoBehaviour>()));
         }
         
@@ -94,7 +95,7 @@ namespace Utilities
         /// </summary>
         public static IEnumerator SlowlyShakeToHeavyShake(GameObject target, float xMagnitude, float yMagnitude, float shakeSlowDuration, float shakeHeavyDuration, AnimationCurve shakeCurve = null)
         {
-            Vector3 originalPosition = new Vector3(target.transform.position.x, target.transform.position.y, target.transform.position.z);
+            Vector3 originalPosition = new Vector3(target.transform.localPosition.x, target.transform.localPosition.y, target.transform.localPosition.z);
             float totalDuration = shakeSlowDuration;
 
             float passedTime = totalDuration;
@@ -135,8 +136,8 @@ namespace Utilities
                 yield return null;
             }
 
-            // This restores the world position, while the shake loops above write local positions.
-            target.transform.position = originalPosition;
+            // This restores the local position captured at the start of the shake.
+            target.transform.localPosition = originalPosition;
         }
     }
 }
