@@ -127,8 +127,8 @@ namespace EnemiesSystem.Boss.TheQueen
         }
 
         /// <summary>
-        /// Returns -1 for an unknown enum. The length is multiplied by the animator's speed, not
-        /// divided, so at speed 2 a 1 s clip reports 2 s.
+        /// Returns -1 for an unknown enum. The length is divided by the animator's speed, so at
+        /// speed 2 a 1 s clip reports 0.5 s.
         /// </summary>
         public float GetAnimationLength(TheQueenAnimationEnum animationEnum)
         {
@@ -137,7 +137,7 @@ namespace EnemiesSystem.Boss.TheQueen
                 Debug.LogError("ENUM NOT FOUND, add enum in RevengerAnimationEnum");
                 return -1;
             }
-            return _animationClipList[(int)animationEnum].length * animator.speed;
+            return _animationClipList[(int)animationEnum].length / animator.speed;
         }
 
         private void OnDisable()
