@@ -194,7 +194,7 @@ namespace EnemiesSystem.Boss.MassOfMadness {
             GameObject slash = MasterObjectPoolerHelper.GetNewObject(slashIndicator.name, transform.position);
             slash.transform.rotation = targetRotation;
             // Pushes the indicator forward along its rotated up axis, in front of the boss.
-            slash.transform.Translate(slash.transform.up * slashIndicatorDistance);
+            slash.transform.Translate(slash.transform.up * slashIndicatorDistance, Space.World);
             slash.transform.localScale = new Vector3(slash.transform.localScale.x * slashIndicatorScale.x, slash.transform.localScale.y * slashIndicatorScale.y, slash.transform.localScale.z);
             _currentIndicator = slash.GetComponent<CombatIndicatorController>();
             _currentIndicator.SetupIndicator(duration, false);
@@ -203,7 +203,7 @@ namespace EnemiesSystem.Boss.MassOfMadness {
         private void SpawnAttack(Quaternion targetRotation) {
             GameObject slash = MasterObjectPoolerHelper.GetNewObject(slashPrefab.name, transform.position);
             slash.transform.rotation = targetRotation;
-            slash.transform.Translate(slash.transform.up * slashDistance);
+            slash.transform.Translate(slash.transform.up * slashDistance, Space.World);
             slash.transform.localScale = new Vector3(slash.transform.localScale.x * slashScale.x, slash.transform.localScale.y * slashScale.y, slash.transform.localScale.z);
             DamageEffectController damageEffectController = slash.GetComponent<DamageEffectController>();
             damageEffectController.Setup(this, 0);
