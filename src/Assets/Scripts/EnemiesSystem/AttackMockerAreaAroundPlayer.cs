@@ -63,7 +63,7 @@ namespace Assets.Scripts.EnemiesSystem
             return false;
         }
 
-        private void HandleRandomNewRef(GameObject newRefGameObject, Vector2 lastPlayerPosition)
+        private void HandleRandomNewRef(GameObject newRefGameObject, Vector2 lastPlayerPosition, int triesLeft = 100)
         {
             // This picks a random direction, steps minDistance to maxDistance away from the
             // captured point, then resets the rotation.
@@ -78,11 +78,11 @@ namespace Assets.Scripts.EnemiesSystem
             newRefGameObject.transform.Translate(transform.up * distance);
             newRefGameObject.transform.rotation = Quaternion.Euler(Vector3.zero);
             
-            if (IsNewAreaTooClose(newRefGameObject))
+            if (IsNewAreaTooClose(newRefGameObject) && triesLeft > 0)
             {
                 // Retries until the spot is at least minDistanceBetweenOther from the spots placed
-                // so far. If the ring is too small to fit them all, this recursion never ends.
-                HandleRandomNewRef(newRefGameObject, lastPlayerPosition);
+                // so far. If the ring is too small to fit them all, the last try stands.
+                HandleRandomNewRef(newRefGameObject, lastPlayerPosition, triesLeft - 1);
             }
         }
 

@@ -65,7 +65,7 @@ namespace Assets.Scripts.EnemiesSystem
         /// <summary>
         /// The second argument is the ring centre, which here is this boss's position.
         /// </summary>
-        private void HandleRandomNewRef(GameObject newRefGameObject, Vector2 lastPlayerPosition)
+        private void HandleRandomNewRef(GameObject newRefGameObject, Vector2 lastPlayerPosition, int triesLeft = 100)
         {
             var randomedAngle = Random.value * 360;
             newRefGameObject.transform.position = lastPlayerPosition;
@@ -78,11 +78,11 @@ namespace Assets.Scripts.EnemiesSystem
             newRefGameObject.transform.Translate(transform.up * distance);
             newRefGameObject.transform.rotation = Quaternion.Euler(Vector3.zero);
             
-            if (IsNewAreaTooClose(newRefGameObject))
+            if (IsNewAreaTooClose(newRefGameObject) && triesLeft > 0)
             {
                 // Retries until the spot is spaced from the other spots in this round. If they
-                // cannot fit, this recursion never ends.
-                HandleRandomNewRef(newRefGameObject, lastPlayerPosition);
+                // cannot fit, the last try stands.
+                HandleRandomNewRef(newRefGameObject, lastPlayerPosition, triesLeft - 1);
             }
         }
 

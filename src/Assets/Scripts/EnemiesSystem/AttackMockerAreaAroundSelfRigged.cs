@@ -67,7 +67,7 @@ namespace Assets.Scripts.EnemiesSystem
             return false;
         }
 
-        private void HandleRandomNewRef(GameObject newRefGameObject, Vector2 lastPlayerPosition)
+        private void HandleRandomNewRef(GameObject newRefGameObject, Vector2 lastPlayerPosition, int triesLeft = 100)
         {
             var randomedAngle = Random.value * 360;
             newRefGameObject.transform.position = lastPlayerPosition;
@@ -78,9 +78,9 @@ namespace Assets.Scripts.EnemiesSystem
             newRefGameObject.transform.Translate(transform.up * distance);
             newRefGameObject.transform.rotation = Quaternion.Euler(Vector3.zero);
             
-            if (IsNewAreaTooClose(newRefGameObject))
+            if (IsNewAreaTooClose(newRefGameObject) && triesLeft > 0)
             {
-                HandleRandomNewRef(newRefGameObject, lastPlayerPosition);
+                HandleRandomNewRef(newRefGameObject, lastPlayerPosition, triesLeft - 1);
             }
         }
 
