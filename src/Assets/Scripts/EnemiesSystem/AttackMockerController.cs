@@ -120,8 +120,8 @@ namespace Assets.Scripts.EnemiesSystem
         }
 
         /// <summary>
-        /// Called by a behaviour when it finishes; it wraps to the first entry and starts the next
-        /// attack at once.
+        /// Called by a behaviour when it finishes; it wraps to the first entry and arms the next
+        /// attack for Update.
         /// </summary>
         public void SetNextAttack()
         {
@@ -132,7 +132,7 @@ namespace Assets.Scripts.EnemiesSystem
                 _currentAttackIndex = 0;
             }
             
-            ExecuteAttack();
+            PrepareExecute();
         }
         
         public bool GetIsAttacking()
